@@ -1,0 +1,6 @@
+public class WalletVo: BaseVo {
+	public int Gold;
+	public int Gem;
+	public int Research;
+	public int AidCount;
+}

@@ -1,0 +1,12 @@
+using System;
+
+public class BattleCallbackVo
+{
+    public Action<BattleResultType, object[]> Callback;
+
+    public object[] Args;
+
+    public BattleCallbackVo()
+    {
+    }
+}

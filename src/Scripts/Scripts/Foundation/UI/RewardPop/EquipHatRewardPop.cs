@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// 装备帽子
+/// </summary>
+public class EquipHatRewardPop : BaseRewardPop {
+    protected override string GetPrefix()
+    {
+        return RewardPopType.EquipHat.ToString();
+    }
+    protected override string GetValue()
+    {
+        return null;
+    }
+}

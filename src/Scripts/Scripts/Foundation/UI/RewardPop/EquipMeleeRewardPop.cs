@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// 装备近战
+/// </summary>
+public class EquipMeleeRewardPop : BaseRewardPop {
+    protected override string GetPrefix()
+    {
+        return RewardPopType.EquipMelee.ToString();
+    }
+    protected override string GetValue()
+    {
+        return null;
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// 装备项链
+/// </summary>
+public class EquipNecklaceRewardPop : BaseRewardPop {
+    protected override string GetPrefix()
+    {
+        return RewardPopType.EquipNecklace.ToString();
+    }
+    protected override string GetValue()
+    {
+        return null;
+    }
+}

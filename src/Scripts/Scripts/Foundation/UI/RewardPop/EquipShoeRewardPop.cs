@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// 装备鞋
+/// </summary>
+public class EquipShoeRewardPop : BaseRewardPop {
+    protected override string GetPrefix()
+    {
+        return RewardPopType.EquipShoe.ToString();
+    }
+    protected override string GetValue()
+    {
+        return null;
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+
+public class LoadingMaskPanel : Panel
+{
+    private AdvancedText m_Text;
+
+    public override void Init(Type uiType)
+    {
+        base.Init(uiType);
+        m_Text = opLogicBase.GetComponent<AdvancedText>("TextInfo");
+    }
+
+    public override void Open(object[] arg = null)
+    {
+        base.Open(arg);
+
+        if (arg != null && arg.Length > 0)
+        {
+            m_Text.text = arg[0].ToString();
+        }
+        else
+        {
+            m_Text.text = LaMgr.GetLa("Loading_DefaultDesc");
+        }
+    }
+}

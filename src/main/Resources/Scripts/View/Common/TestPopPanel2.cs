@@ -1,0 +1,4 @@
+public class TestPopPanel2 : Panel
+{
+
+}
