@@ -37,7 +37,7 @@ public class VehicleActorSkin: BaseSkin<SkinVo>, IActorSkin
         }
     }
 
-    protected override void SkinLoadComplete(object data, object args)
+    protected override void SkinLoadComplete(object data, object[] args = null)
     {
         m_LoaderId = 0;
         m_Skin = (GameObject) UnityEngine.Object.Instantiate(data as UnityEngine.Object);

@@ -312,7 +312,7 @@ public class DefenseUpgradeSubPanel : SubPanel
 	{
 		if (m_IsEnoughCost)
 		{
-			Model<DefenseModel, DefenseModelEventType>.Instance.AddLevel(m_Lo.id);
+			Model<DefenseModel, DefenseModelEventType>.Instance.AddLevel(m_Lo.id, 1);
 		}
 		else
 		{

@@ -105,7 +105,7 @@ public class CaveModel : Model<CaveModel, CaveModelEventType>
         {
             for (int i = 0; i < builds.Count; i++)
             {
-                MapTileVo tile = Model<MapModel, MapModelEventType>.Instance.GetTile(builds[i].IsoPosition);
+                MapTile tile = Model<MapModel, MapModelEventType>.Instance.GetTile(builds[i].IsoPosition);
                 if (tile.PartType == MapPartType.Locked)
                 {
                     count++;

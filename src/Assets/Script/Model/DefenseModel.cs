@@ -188,7 +188,7 @@ public class DefenseModel : Model<DefenseModel, DefenseModelEventType>
 
     public override void SaveCacheData()
     {
-        UserCacheMananger.Instance.SaveCache<DefenseModelVo>(ModelName, null, m_ModelVo);
+        UserCacheMananger.Instance.SaveCache(ModelName, null, m_ModelVo);
     }
 
     public override void ClearCacheData()

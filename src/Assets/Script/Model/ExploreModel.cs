@@ -407,7 +407,7 @@ public class ExploreModel : Model<ExploreModel, ExploreModelEventType>
 
     public override void SaveCacheData()
     {
-        UserCacheMananger.Instance.SaveCache<ExploreModelVo>(ModelName, null, m_ModelVo);
+        UserCacheMananger.Instance.SaveCache(ModelName, null, m_ModelVo);
     }
 
     public override void ClearCacheData()

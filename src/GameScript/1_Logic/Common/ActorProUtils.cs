@@ -1,10 +1,8 @@
-using BehaviorDesigner.Runtime.Tasks;
 using DG.Tweening;
 using Newtonsoft.Json.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Lorlenix.Runtime.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -627,7 +625,7 @@ public class ActorProUtils
                     var target = enemy[j];
                     if (!target.IsDead)
                     {
-                        PathInfor pathInfo = MapManager.Instance.FindPath(sponsor.Position, target.Position, true, true, true);
+                        List<Vector3> pathInfo = MapManager.Instance.FindPath(sponsor.Position, target.Position, true, true, true);
                         if (pathInfo != null)
                         {
                             return target;

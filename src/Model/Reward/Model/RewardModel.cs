@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ConfigLangVa;
 using Task;
 using jsonDataLo;
 using Rewards;

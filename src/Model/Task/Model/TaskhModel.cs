@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
 using Task;
-using Water;
-using Wild;
 
 /// <summary>
 /// Version:1.0.0

@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Rewards;
-using DataModels;
 using DG.Tweening;
-using Game;
 using System.Linq;
 
 public abstract class BaseBattleParser : EventListener<BattleEventType>, IBattleParser, IFixedUpdate
@@ -253,7 +251,7 @@ public abstract class BaseBattleParser : EventListener<BattleEventType>, IBattle
             BattleEnemyActor actor = m_EnemyStore[id];
             m_EnemyStore.Remove(id);
             m_Config.Killed++;
-            Model<UserModel, DataModels.UserModelEventType>.Instance.AddKillEnemyLog(1);
+            Model<UserModel, UserModelEventType>.Instance.AddKillEnemyLog(1);
             MapManager.Instance.RemoveUnit(actor, false);
             actor.PlayDeadThenRecover();
             DispatchEvent(BattleEventType.ProgressUpdate, null);

@@ -1,6 +1,4 @@
 using UnityEngine;
-using DataModels;
-using Top;
 
 public class CaveBattleParser : BaseBattleParser
 {

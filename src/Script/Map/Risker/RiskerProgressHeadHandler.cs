@@ -1,4 +1,3 @@
-using Framework;
 using GameLogic;
 using System;
 using UnityEngine;

@@ -1,8 +1,6 @@
 using Common;
 using UnityEngine;
 using GameLogic;
-using GameCfg;
-using GameStruct;
 
 namespace GameLogic
 {

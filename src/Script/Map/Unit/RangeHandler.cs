@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GameLogic;
-using GameStruct;
 using UnityEngine;
 
 

@@ -343,7 +343,7 @@ public class BuildWallManager : Singleton<BuildWallManager>, IInputHandler
 
             if (totalCost != 0)
             {
-                var args = ActorProUtils.GetRewardPopArgs("BuildRoad", RewardType.Gold, totalCost);
+                var args = ActorProUtils.GetRewardPopArgs("BuildRoad", RewardType.Gold, totalCost, null, false);
                 if (args != null)
                 {
                     Vector3 excludeBuildWorldPosition = Singleton<MapManager>.Instance.GetWorldPosition(m_DraggingProxy.IsoPosition);
@@ -382,7 +382,7 @@ public class BuildWallManager : Singleton<BuildWallManager>, IInputHandler
 
                 if (this.m_WallLo.BuildCost != 0)
                 {
-                    var args = ActorProUtils.GetRewardPopArgs("BuildRoad", RewardType.Gold, -this.m_WallLo.BuildCost);
+                    var args = ActorProUtils.GetRewardPopArgs("BuildRoad", RewardType.Gold, -this.m_WallLo.BuildCost, null, false);
                     if (args != null)
                     {
                         Vector3 excludeBuildWorldPosition = Singleton<MapManager>.Instance.GetWorldPosition(m_DraggingProxy.IsoPosition);

@@ -1,4 +1,3 @@
-using Build;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

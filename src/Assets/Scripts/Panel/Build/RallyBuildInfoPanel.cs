@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Build;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -236,8 +235,8 @@ public class RallyBuildInfoPanel : Panel
     {
         Model<BuildModel, BuildModelEventType>.Instance.AddEventListener(BuildModelEventType.RemoveBuild, BuildRemoveHandler);
         m_Proxy.AddEventListener(BuildUpdateType.BindWorkerUpdate, BindWorkerUpdateHandler);
-        UIEventListener.Get(m_CloseBtn, EffectType.Close_Page).onClick = CloseHandler;
-        UIEventListener.Get(m_CloseBg, EffectType.Close_Page).onClick = CloseHandler;
+        UIEventListener.Get(m_CloseBtn, "Close_Page").onClick = CloseHandler;
+        UIEventListener.Get(m_CloseBg, "Close_Page").onClick = CloseHandler;
     }
 
     /// <summary>

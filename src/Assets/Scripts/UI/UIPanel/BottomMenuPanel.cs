@@ -119,7 +119,7 @@ public class BottomMenuPanel : Panel
 
     public void InputUpdateHandler(IEventListener<InputEventType> target, object args = null)
     {
-        if (Singleton<InputManager>.Instance.Type != InputStateType.Normal)
+        if (Singleton<InputManager>.Instance.Type != InputType.Common)
         {
             m_BuildStateInfo.Open();
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using DG.Tweening;
-using Laya;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System;
-using Laya;
 
 using UnityEngine;
 using UnityEngine.UI;

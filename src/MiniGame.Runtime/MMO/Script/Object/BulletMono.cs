@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using TinyFramework;
 using UnityEngine;
 
 /// <summary>

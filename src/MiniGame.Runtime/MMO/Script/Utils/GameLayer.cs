@@ -52,6 +52,14 @@ public class GameLayer
     /// </summary>
     public const int Hide = 13;
     /// <summary>
+    /// 室外
+    /// </summary>
+    public const int OutDoor = 11;
+    /// <summary>
+    /// 室内
+    /// </summary>
+    public const int InDoor = 12;
+    /// <summary>
     /// 排序-UI
     /// </summary>
     public const string SortUI = "UI";

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Renvoro;
 using Common;
 
 using System.Collections.Generic;

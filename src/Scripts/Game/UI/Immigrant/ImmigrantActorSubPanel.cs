@@ -81,7 +81,7 @@ public class ImmigrantActorSubPanel : SubPanel {
             m_ActorTransform.gameObject.SetActive(true);
             if (m_Skin == null) {
                 m_Skin = Singleton<PoolManager>.Instance.Impl<ResidentActorSkin>();
-                m_Skin.Init(immigrantVo.SkinVo, PrefabSubFolderName.ActorSkinRoots, m_ActorTransform);
+                m_Skin.Init((ResidentSkinVo)immigrantVo.SkinVo, PrefabSubFolderName.ActorSkinRoots, m_ActorTransform);
                 m_Skin.Scale = 40;
                 m_Skin.Layer = 5;
                 m_Skin.SortLayerName = m_SortLayerName;

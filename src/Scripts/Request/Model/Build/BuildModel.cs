@@ -646,7 +646,7 @@ public class BuildModel : Model<BuildModel, BuildModelEventType>
             {
                 if (Model<MapModel, MapModelEventType>.Instance.GetNode(i, j) != null)
                 {
-                    Singleton<MapManager>.Instance.FillMapTile(i, j, TileRuleType.Grass);
+                    Singleton<MapManager>.Instance.FillMapTile(i, j, TileRuleType.Grass, AStarNodeState.Buildable);
                 }
             }
         }

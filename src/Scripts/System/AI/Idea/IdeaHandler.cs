@@ -188,7 +188,7 @@ public class IdeaHandler {
         float waitTime = m_Actor.PopRewardLogs() * PopRewardWaitTime;
         if (idea.IdeaLo.FeelGood != null && idea.IdeaLo.FeelGood.Count > 0) {
             waitTime += (idea.IdeaLo.FeelGood != null && idea.IdeaLo.FeelGood.Count > 0 ? FeelingWaitTime : 0);
-            if (idea.IdeaLo.GoodFeelingType != ActorThinkType.Null) {
+            if (idea.IdeaLo.GoodFeelingType != ActorFeelingType.Null) {
                 m_Actor.ThinkPop(idea.IdeaLo.GoodFeelingType, 2f, idea.IdeaLo.FeelGoodCD);
             } else if (idea.IdeaLo.FeelGood != null) {
                 m_Actor.ChatPop(LaMgr.GetLa(RandomUtils.GetRandomElm(idea.IdeaLo.FeelGood)), idea.IdeaLo.FeelGoodCD);
@@ -225,7 +225,7 @@ public class IdeaHandler {
             if (lv.IsNeeds()) {
                 if (lv.IsRandomHit()) {
                     if (!lv.IsValid()) {
-                        if (lv.IdeaLo.BadFeelingType != ActorThinkType.Null) {
+                        if (lv.IdeaLo.BadFeelingType != ActorFeelingType.Null) {
                             m_Actor.ThinkPop(lv.IdeaLo.BadFeelingType, 2f, lv.IdeaLo.FeelBadCD);
                         } else if (lv.IdeaLo.FeelBad != null) {
                             m_Actor.ChatPop(LaMgr.GetLa(RandomUtils.GetRandomElm(lv.IdeaLo.FeelBad)), lv.IdeaLo.FeelBadCD);

@@ -111,7 +111,7 @@ public class IdeaParser : EventListener<IdeaUpdateEventType>, IPoolInstance, Sys
         m_BehaviourParser = m_BehaviourList[m_BehaviourProgress];
         
         // 想法触发时头顶上冒出对应的表情
-        if (m_IdeaConfigLo.TriggerFeelingType != ActorThinkType.Null) {
+        if (m_IdeaConfigLo.TriggerFeelingType != ActorFeelingType.Null) {
             m_Actor.ThinkPop(m_IdeaConfigLo.TriggerFeelingType, 2, m_IdeaConfigLo.TriggerFeelCD);
         } else if (m_IdeaConfigLo.TriggerFeel != null) {
             m_Actor.ChatPop(LaMgr.GetLa(RandomUtils.GetRandomElm(m_IdeaConfigLo.TriggerFeel)), m_IdeaConfigLo.TriggerFeelCD);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using Common;
+using GameLogic;
 
 /// <summary>
 /// 怪物模块模型

@@ -161,7 +161,7 @@ public class DismantleManager : Singleton<DismantleManager>, IInputHandler
         {
             return;
         }
-        else if (tile.PartType != MapTilePartType.Normal)
+        else if (tile.PartType != MapPartType.Enabled)
         {
             PopMgr.Instance.Show(LaMgr.GetLa("BuildModel_Pop_IsNotEnabled"));
             return;
@@ -199,7 +199,7 @@ public class DismantleManager : Singleton<DismantleManager>, IInputHandler
             
             if (m_DismantleLo.BuildCost != 0)
             {
-                var sb = ActorProUtils.GetRewardPopArgs("Dismantle", RewardType.Gold, -m_DismantleLo.BuildCost);
+                var sb = ActorProUtils.GetRewardPopArgs("Dismantle", RewardType.Gold, -m_DismantleLo.BuildCost, null, false);
                 if (sb != null)
                 {
                     RewardPopManager.Instance.PlayPop(sb, MapManager.Instance.GetWorldPosition(m_LastSelectBuild.IsoPosition));    

@@ -118,7 +118,7 @@ public class RepairManager : Singleton<RepairManager>, IInputHandler
             
             var tile = MapModel.Instance.GetTile(m_CurMoveIsoPosition);
             //超出格子,隐藏
-            if (tile == null || tile.PartType != MapTilePartType.Normal)
+            if (tile == null || tile.PartType != MapPartType.Enabled)
             {
                 m_DraggingProxy.gameObject.SetActive(false);
                 return;
@@ -157,7 +157,7 @@ public class RepairManager : Singleton<RepairManager>, IInputHandler
     public void Repair()
     {
         var tile = MapModel.Instance.GetTile(m_DraggingProxy.IsoPosition);
-        if (tile == null || tile.PartType != MapTilePartType.Normal)
+        if (tile == null || tile.PartType != MapPartType.Enabled)
         {
             return;
         }
@@ -184,7 +184,7 @@ public class RepairManager : Singleton<RepairManager>, IInputHandler
             
             if (gold != 0)
             {
-                var sb = ActorProUtils.GetRewardPopArgs("Repair", RewardType.Gold, -gold);
+                var sb = ActorProUtils.GetRewardPopArgs("Repair", RewardType.Gold, -gold, null, false);
                 if (sb != null)
                 {
                     RewardPopManager.Instance.PlayPop(sb, MapManager.Instance.GetWorldPosition(m_LastSelectBuild.IsoPosition));

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Map;
 using UnityEngine;
-using utils;
 
 public class BuildMoveManager : Singleton<BuildMoveManager>,IInputHandler
 {
@@ -225,7 +224,7 @@ public class BuildMoveManager : Singleton<BuildMoveManager>,IInputHandler
 
             if (m_MoveLo.BuildCost != 0)
             {
-                var args = ActorProUtils.GetRewardPopArgs("BuildMove",RewardType.Gold, -m_MoveLo.BuildCost);
+                var args = ActorProUtils.GetRewardPopArgs("BuildMove",RewardType.Gold, -m_MoveLo.BuildCost, null, false);
                 if (args != null)
                     RewardPopManager.Instance.PlayPop(args
                         ,

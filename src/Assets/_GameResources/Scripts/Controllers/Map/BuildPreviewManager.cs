@@ -1,6 +1,5 @@
 using Map;
 using UnityEngine;
-using utils;
 
 public class BuildPreviewManager: Singleton<BuildPreviewManager>,IInputHandler
 {
@@ -188,7 +187,7 @@ public class BuildPreviewManager: Singleton<BuildPreviewManager>,IInputHandler
 
             if (m_DraggingProxy.Lo.BuildCost != 0)
             {
-                var args = ActorProUtils.GetRewardPopArgs("PutBuild",RewardType.Gold, -m_DraggingProxy.Lo.BuildCost);
+                var args = ActorProUtils.GetRewardPopArgs("PutBuild",RewardType.Gold, -m_DraggingProxy.Lo.BuildCost, null, false);
                 if (args != null)
                 RewardPopManager.Instance.PlayPop(args
                     ,

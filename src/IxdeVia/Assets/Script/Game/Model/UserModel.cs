@@ -1,5 +1,4 @@
 using DG.Tweening;
-using GameDataEditor;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -973,7 +972,7 @@ public class UserModel : Model<UserModel, UserModelEventType>, ILateUpdate, IMon
 
         UpdateRecordPassDay(this.PassDay);
 
-        Singleton<UserCacheMananger>.Instance.SaveCache(this.ModelName, modelVo : m_ModelVo);
+        Singleton<UserCacheMananger>.Instance.SaveCache(this.ModelName, null, m_ModelVo);
     }
 
     public UserModelVo GetUserModelVo()

@@ -1,30 +1,28 @@
-using PureMVC.Patterns;
-
 /// <summary>
 /// 建筑换装
 /// </summary>
 public class BuildSkin : BaseSkin<SkinVo>, IPoolInstance
 {
     protected UnityEngine.SpriteRenderer m_Render;
-    protected Extend.SpriteGrayFx m_GrayFx;
+    protected SpriteGrayFx m_GrayFx;
     protected UnityEngine.Color m_OverlayColor = UnityEngine.Color.white;
 
     protected override UnityEngine.GameObject GetSkinCache()
     {
-        var go = Common.PrefabCacheManager.Instance.GetGameObject(m_SkinVo.PrefabName);
+        var go = PrefabCacheManager.Instance.GetGameObject(m_SkinVo.PrefabName);
         if (go != null)
         {
             m_Render = go.GetComponent<UnityEngine.SpriteRenderer>();
-            m_GrayFx = go.GetComponent<Extend.SpriteGrayFx>();
+            m_GrayFx = go.GetComponent<SpriteGrayFx>();
         }
         return go;
     }
 
-    protected override void SkinLoadComplete(object data, object args)
+    protected override void SkinLoadComplete(object data, object[] args = null)
     {
         m_Skin = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(data as UnityEngine.Object);
         m_Render = m_Skin.GetComponent<UnityEngine.SpriteRenderer>();
-        m_GrayFx = m_Skin.GetComponent<Extend.SpriteGrayFx>();
+        m_GrayFx = m_Skin.GetComponent<SpriteGrayFx>();
         UpdateState();
     }
 
@@ -119,12 +117,12 @@ public class BuildSkin : BaseSkin<SkinVo>, IPoolInstance
 
         if (m_Skin != null)
         {
-            m_Skin.transform.SetParent(Common.GameResMgr.Instance.CacheTransform);
+            m_Skin.transform.SetParent(GameResMgr.Instance.CacheTransform);
             m_Skin.layer = 10;
             m_Skin.transform.localScale = UnityEngine.Vector3.one;
             m_Skin.transform.localPosition = UnityEngine.Vector3.zero;
             m_Skin.SetActive(false);
-            Common.PrefabCacheManager.Instance.RecoverGameObject(m_SkinVo.PrefabName, m_Skin);
+            PrefabCacheManager.Instance.RecoverGameObject(m_SkinVo.PrefabName, m_Skin);
             m_Skin = null;
         }
         if (m_GrayFx != null)

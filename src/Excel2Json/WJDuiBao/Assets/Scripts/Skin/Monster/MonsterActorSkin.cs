@@ -21,7 +21,7 @@ public class MonsterActorSkin : BaseSkin<SkinVo>, IActorSkin
 
     protected override UnityEngine.GameObject GetSkinCache()
     {
-        return Common.PrefabCacheManager.Instance.GetGameObject(m_SkinVo.PrefabName);
+        return PrefabCacheManager.Instance.GetGameObject(m_SkinVo.PrefabName);
     }
 
     protected override void RecoverSkinCache()
@@ -33,18 +33,18 @@ public class MonsterActorSkin : BaseSkin<SkinVo>, IActorSkin
         }
         if (m_Skin != null)
         {
-            m_Skin.transform.SetParent(Common.GameResMgr.Instance.CacheTransform);
+            m_Skin.transform.SetParent(GameResMgr.Instance.CacheTransform);
             m_Skin.layer = 10;
             m_Skin.transform.localScale = UnityEngine.Vector3.one;
             m_Skin.transform.localPosition = UnityEngine.Vector3.zero;
             m_Skin.SetActive(false);
-            Common.PrefabCacheManager.Instance.RecoverGameObject(m_SkinVo.PrefabName, m_Skin);
+            PrefabCacheManager.Instance.RecoverGameObject(m_SkinVo.PrefabName, m_Skin);
             m_Skin = null;
         }
         m_SkinBinder = null;
     }
 
-    protected override void SkinLoadComplete(object data, object args)
+    protected override void SkinLoadComplete(object data, object[] args = null)
     {
         m_LoaderId = 0;
         m_Skin = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(data as UnityEngine.Object);

@@ -37,7 +37,7 @@ public class ResidentActorSkin : BaseSkin<ResidentSkinVo>, IActorSkin
         return null;
     }
 
-    protected override void SkinLoadComplete(object data, object args)
+    protected override void SkinLoadComplete(object data, object[] args = null)
     {
         m_LoaderId = 0;
         m_Skin = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(data as UnityEngine.Object);
@@ -84,7 +84,7 @@ public class ResidentActorSkin : BaseSkin<ResidentSkinVo>, IActorSkin
 
         if (m_Binder != null)
         {
-            IUnit actor = Main.MapManager.GetUnit(m_CarryActorId);
+            IUnit actor = Singleton<MapManager>.Instance.GetUnit(m_CarryActorId);
             if (actor != null)
             {
                 actor.IsRescued = true;
@@ -106,14 +106,14 @@ public class ResidentActorSkin : BaseSkin<ResidentSkinVo>, IActorSkin
     {
         if (m_CarryActorId > 0)
         {
-            IUnit actor = Main.MapManager.GetUnit(m_CarryActorId);
+            IUnit actor = Singleton<MapManager>.Instance.GetUnit(m_CarryActorId);
             if (actor != null)
             {
                 actor.DisplayObject.transform.eulerAngles = Vector3.zero;
-                Main.MapManager.AddUnit(actor, true);
+                Singleton<MapManager>.Instance.AddUnit(actor, true);
                 if (isResetTarget)
                 {
-                    IUnit carrier = Main.MapManager.GetUnit(m_SkinVo.Id);
+                    IUnit carrier = Singleton<MapManager>.Instance.GetUnit(m_SkinVo.Id);
                     if (carrier != null)
                     {
                         actor.Position = carrier.Position;
@@ -145,7 +145,7 @@ public class ResidentActorSkin : BaseSkin<ResidentSkinVo>, IActorSkin
 
         if (m_Skin != null)
         {
-            m_Skin.transform.SetParent(Common.GameResMgr.Instance.CacheTransform);
+            m_Skin.transform.SetParent(Singleton<GameResMgr>.Instance.CacheTransform);
             m_Skin.layer = 10;
             m_Skin.transform.localScale = UnityEngine.Vector3.one;
             m_Skin.transform.localPosition = UnityEngine.Vector3.zero;
@@ -264,7 +264,7 @@ public class ResidentActorSkin : BaseSkin<ResidentSkinVo>, IActorSkin
         {
             for (int i = 0, iCnt = m_SkinPartLoaders.Count; i < iCnt; i++)
             {
-                PureMVC.Patterns.Model<Logic.RiskerModel, Logic.RiskerModelEvent>.Instance.StopLoadSkinPart(m_SkinPartLoaders[i].id, PartLoadCompleteHandler);
+                Model<RiskerModel, RiskerModelEvent>.Instance.StopLoadSkinPart(m_SkinPartLoaders[i].id, PartLoadCompleteHandler);
             }
             m_SkinPartLoaders.Clear();
         }
@@ -311,14 +311,14 @@ public class ResidentActorSkin : BaseSkin<ResidentSkinVo>, IActorSkin
         {
             var partLo = SkinPartConfigLO.Get(parts[j]);
 
-            var cache = PureMVC.Patterns.Model<Logic.RiskerModel, Logic.RiskerModelEvent>.Instance.GetCacheSkinPart(partLo.id);
+            var cache = Model<RiskerModel, RiskerModelEvent>.Instance.GetCacheSkinPart(partLo.id);
             if (cache != null)
             {
                 PartLoadCompleteHandler(partLo, cache);
             } else
             {
                 m_SkinPartLoaders.Add(partLo);
-                PureMVC.Patterns.Model<Logic.RiskerModel, Logic.RiskerModelEvent>.Instance.LoadSkinPart(partLo, false, PartLoadCompleteHandler);
+                Model<RiskerModel, RiskerModelEvent>.Instance.LoadSkinPart(partLo, false, PartLoadCompleteHandler);
             }
         }
     }
@@ -358,7 +358,7 @@ public class ResidentActorSkin : BaseSkin<ResidentSkinVo>, IActorSkin
 
     private void ResetAllSkinParts()
     {
-        var enums = PureMVC.Patterns.Model<Logic.RiskerModel, Logic.RiskerModelEvent>.Instance.SkinPartEnums;
+        var enums = Model<RiskerModel, RiskerModelEvent>.Instance.SkinPartEnums;
         if (enums != null && enums.Count > 0)
         {
             for (int i = 0, iCnt = enums.Count; i < iCnt; i++)
@@ -477,7 +477,7 @@ public class ResidentActorSkin : BaseSkin<ResidentSkinVo>, IActorSkin
         {
             for (int i = 0, iCnt = m_SkinPartLoaders.Count; i < iCnt; i++)
             {
-                PureMVC.Patterns.Model<Logic.RiskerModel, Logic.RiskerModelEvent>.Instance.StopLoadSkinPart(m_SkinPartLoaders[i].id, PartLoadCompleteHandler);
+                Model<RiskerModel, RiskerModelEvent>.Instance.StopLoadSkinPart(m_SkinPartLoaders[i].id, PartLoadCompleteHandler);
             }
             m_SkinPartLoaders.Clear();
         }

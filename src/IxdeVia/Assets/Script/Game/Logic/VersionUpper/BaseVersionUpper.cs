@@ -7,6 +7,7 @@ public interface IVersionUpper
     {
         get;
     }
+    void Parser();
 }
 
 public abstract class BaseVersionUpper : IVersionUpper, IComparable<IVersionUpper>

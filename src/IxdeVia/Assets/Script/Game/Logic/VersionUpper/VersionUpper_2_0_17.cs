@@ -27,7 +27,7 @@ public class VersionUpper_2_0_17 : BaseVersionUpper
             }
         }
 
-        Singleton<UserCacheMananger>.Instance.SaveCache(Model<UserModel, UserModelEventType>.Instance.ModelName, modelVo: vo);
+        Singleton<UserCacheMananger>.Instance.SaveCache(Model<UserModel, UserModelEventType>.Instance.ModelName, null, vo);
     }
 
     public override string Version

@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using GameDataEditor;
 
 public class UserModelVo : BaseVo
 {

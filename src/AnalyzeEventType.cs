@@ -1,0 +1,7 @@
+/// <summary>
+/// 统计事件
+/// </summary>
+public enum AnalyzeEventType
+{
+    EntyGame,
+}

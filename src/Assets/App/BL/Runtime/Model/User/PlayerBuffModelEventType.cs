@@ -1,0 +1,9 @@
+public enum PlayerBuffModelEventType
+{
+    Add,
+    Remove,
+    TimeUpdate,
+    Finished,
+    ResidentSpeedAffect,
+    VisitorSpeedAffect,
+}

@@ -1,0 +1,6 @@
+public enum UIEventType
+{
+    Open,
+    Close,
+    AnimationUpdate,
+}

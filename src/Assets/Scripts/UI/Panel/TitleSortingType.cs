@@ -1,0 +1,9 @@
+/// <summary>
+/// 居民列表排序方式
+/// </summary>
+public enum TitleSortingType
+{
+    Normal,
+    Upper,
+    Lower,
+}

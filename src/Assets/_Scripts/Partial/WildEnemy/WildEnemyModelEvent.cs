@@ -1,0 +1,7 @@
+public enum WildEnemyModelEvent
+{
+    Update,
+    Add,
+    Remove,
+    KillWaveUpdate,
+}

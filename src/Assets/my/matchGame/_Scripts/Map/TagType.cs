@@ -1,0 +1,10 @@
+/// <summary>
+/// 碰撞体的Tag（名字即Unity的Tag）
+/// </summary>
+public enum TagType
+{
+    MapTile,
+    MapBuild,
+    MapActor,
+    InputActor,
+}

@@ -1,0 +1,8 @@
+public enum AlertPanelType
+{
+    Alert,
+    YesOrNo,
+    Video,
+    FreeVideo,
+    Pay,
+}

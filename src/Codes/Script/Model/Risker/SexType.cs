@@ -1,0 +1,9 @@
+/// <summary>
+/// 性别
+/// </summary>
+public enum SexType
+{
+    Norm,
+    Male,
+    Female,
+}

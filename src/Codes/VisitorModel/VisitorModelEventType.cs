@@ -1,0 +1,9 @@
+public enum VisitorModelEventType
+{
+    ExploreStart,
+    ExploreComplete,
+    FriendShipUpdate,
+    AddVisitorGroup,
+    RemoveVisitorGroup,
+    VisitComplete,
+}

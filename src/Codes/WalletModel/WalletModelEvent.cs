@@ -1,0 +1,6 @@
+public enum WalletModelEvent
+{
+    GoldUpdate,
+    GemUpdate,
+    ResearchUpdate,
+}

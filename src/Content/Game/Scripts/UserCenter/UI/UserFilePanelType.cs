@@ -1,0 +1,5 @@
+public enum UserFilePanelType
+{
+    Load,
+    Save,
+}

@@ -1,0 +1,6 @@
+public enum TownInfoPageType
+{
+    Info,
+    DayReport,
+    WeekReport,
+}

@@ -1,0 +1,6 @@
+public enum TaskModelEvent
+{
+    Update,
+    TaskDraw,
+    TaskComplete,
+}

@@ -1,0 +1,83 @@
+/// <summary>
+/// 角色属性/事件类型
+/// </summary>
+public enum ActorProType
+{
+    Null,
+    None,
+    // 基础
+    Name,
+    Level,
+    Exp,
+    Gold,
+    Skin,
+    Home,
+    AtHome,
+    IdleTime,
+    PackageAmount,
+    BattleIndex,
+    PopFeeling,
+    FallDown,
+    // 生存
+    Energy,
+    Health,
+    Satiation,
+    Recreation,
+    Happiness,
+    // 速度
+    MoveSpeed,
+    WorkSpeed,
+    ResearchSpeed,
+    ShoppingSpeed,
+    // 战斗
+    Hp,
+    HpMax,
+    HpRate,
+    Atk,
+    Def,
+    AtkSpeed,
+    AtkRange,
+    SputterRange,
+    // 装备
+    IsUpgradeWeapon,
+    IsUpgradeCoat,
+    IsUpgradeHat,
+    IsUpgradeShoe,
+    IsUpgradeGlove,
+    IsUpgradeRing,
+    IsUpgradeNecklace,
+    // 工作
+    ProduceJobAmount,
+    AidJobAmount,
+    RepairBuild,
+    HasCenterBuild,
+    CaveSpawnInBornPosition,
+    BattleEventAmount,
+    // 范围
+    ViewRangeEnemyAmount,
+    ViewRangeResidentAmount,
+    ViewRangeDefenseBuildAmount,
+    ViewRangeCommonBuildAmount,
+    ViewRangeCenterBuildAmount,
+    AttackRangeEnemyAmount,
+    AttackRangeResidentAmount,
+    AttackRangeDefenseBuildAmount,
+    AttackRangeCommonBuildAmount,
+    AttackRangeCenterBuildAmount,
+    // 游客
+    VisitorBusToHotel,
+    VisitorBusLeaveHotel,
+    VisitorBusLeaveTown,
+    VisitorArriveHotel,
+    VisitorWaitBus,
+    VisitorShoppingValid,
+    VisitorShoppingEnough,
+    VisitorShoppingComplete,
+    VisitorReadyToLeave,
+    // 事件
+    BuffUpdate,
+    UpdateBehavior,
+    UpdateEquipEvent,
+    UpdateBaseProEvent,
+    UpdateBattleProEvent,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Buff更新事件
+/// </summary>
+public enum BuffUpdateType
+{
+    Complete,
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// 行为事件
+/// </summary>
+public enum BehaviourEventType
+{
+    Complete,
+    Break,
+}

@@ -1,0 +1,12 @@
+public enum BuildModelEventType
+{
+    AddBuild,
+    RemoveBuild,
+    AmountUpdate,
+    AssignUpdate,
+    CapacityUpdate,
+    Dismantle,
+    BuildUnlockUpdate,
+    ProduceUnlockUpdate,
+    PreviewCostUpdate,
+}

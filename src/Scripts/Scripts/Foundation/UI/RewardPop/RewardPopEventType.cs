@@ -1,0 +1,7 @@
+/// <summary>
+/// 奖励弹出物事件
+/// </summary>
+public enum RewardPopEventType
+{
+    Complete,
+}

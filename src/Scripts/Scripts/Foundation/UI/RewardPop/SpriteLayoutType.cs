@@ -1,0 +1,6 @@
+public enum SpriteLayoutType
+{
+    Left,
+    Center,
+    Right,
+}

@@ -1,0 +1,5 @@
+public enum CameraEventType
+{
+    TransitionStart,
+    TransitionComplete,
+}

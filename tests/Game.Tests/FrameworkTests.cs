@@ -1,0 +1,74 @@
+using System;
+using System.Threading;
+using Map;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class FrameworkTests
+{
+    [Fact]
+    public void LocalDataLoadsTheShippedTablesAndCallsBackOnAnUpdateTick()
+    {
+        int ticks = 0;
+        int calledAtTick = -1;
+        Singleton<LocalDataMgr>.Instance.Load(() => calledAtTick = ticks);
+        for (int i = 0; i < 200 && calledAtTick < 0; i++)
+        {
+            Assert.False(calledAtTick >= 0);
+            ticks++;
+            Singleton<UpdateManager>.Instance.OnUpdate(0.02f);
+            Thread.Sleep(5);
+        }
+        Assert.True(calledAtTick > 0);
+        Assert.True(Singleton<LocalDataMgr>.Instance.HasInited);
+
+        var home = BuildConfigLO.Get(2);
+        Assert.Equal(BuildType.Home, home.Type);
+        Assert.Equal(2, home.Width);
+        Assert.Equal(5f, home.DismantleTime);
+        Assert.Equal(20, home.Limit[1]);
+        Assert.Equal(new[] { 1 }, home.Parents);
+        Assert.Null(home.Produces);
+        LaMgr.LanguageType = LanguageType.English;
+        Assert.Equal("Home", home.Name);
+        LaMgr.LanguageType = LanguageType.Chinese;
+        Assert.Equal("住宅", LaMgr.GetLa("Build_Name_2"));
+        Assert.Equal("Unknown_Key", LaMgr.GetLa("Unknown_Key"));
+    }
+
+    [Fact]
+    public void TimerCallLaterFiresOnceAfterItsDelay()
+    {
+        int fired = 0;
+        var timers = Singleton<TimerHeap>.Instance;
+        timers.CallLater(0.1f, () => fired++);
+        for (int i = 0; i < 4; i++)
+        {
+            timers.OnUpdate(0.02f);
+        }
+        Assert.Equal(0, fired);
+        for (int i = 0; i < 10; i++)
+        {
+            timers.OnUpdate(0.02f);
+        }
+        Assert.Equal(1, fired);
+    }
+
+    [Fact]
+    public void DispatchedEventReachesListenersUntilRemoved()
+    {
+        var wallet = Model<WalletModel, WalletModelEvent>.Instance;
+        object received = null;
+        int heard = 0;
+        Action<IEventListener<WalletModelEvent>, object> handler = (target, args) => { heard++; received = args; };
+        wallet.AddEventListener(WalletModelEvent.GoldUpdate, handler);
+        wallet.DispatchEvent(WalletModelEvent.GoldUpdate, 7);
+        Assert.Equal(1, heard);
+        Assert.Equal(7, received);
+        wallet.RemoveEventListener(WalletModelEvent.GoldUpdate, handler);
+        wallet.DispatchEvent(WalletModelEvent.GoldUpdate, 8);
+        Assert.Equal(1, heard);
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+public class StartTests
+{
+    // runs the start program with typed commands on fresh PlayerPrefs, as a player would, and returns what it printed
+    public static string RunStart(string commands, string dataPath = null)
+    {
+        var info = new ProcessStartInfo("dotnet", "exec Start.dll")
+        {
+            WorkingDirectory = AppContext.BaseDirectory,
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        info.Environment["UNITY_PERSISTENT_DATA_PATH"] = dataPath ?? Directory.CreateTempSubdirectory("game").FullName;
+        using (var process = Process.Start(info))
+        {
+            process.StandardInput.Write(commands);
+            process.StandardInput.Close();
+            var error = process.StandardError.ReadToEndAsync();
+            var output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            return output + error.Result;
+        }
+    }
+
+    [Fact]
+    public void GameStartsToTheLoginScreenWithLoadGameDisabled()
+    {
+        var output = RunStart("wait 3\nscreen\nquit\n");
+        Assert.Contains("UIRoot/LoginPanel/", output);
+        Assert.Contains("LoadGameBtn [button disabled]", output);
+        Assert.Contains("NewGameBtn [button]", output);
+        Assert.Matches("VersionsText \"Beta .*\\(Android_CN\\)\"", output);
+    }
+}
