@@ -217,6 +217,10 @@ public class MapModel : Model<MapModel, MapModelEventType>, IMap
         m_MathTransform = mapRoot.Find("MathTransform");
         m_BattleStageTransform = mapRoot.Find("BattleTransform");
         m_Tilemap = mapRoot.Find("GameTilemap").Find("Tilemap").GetComponent<Tilemap>();
+        if (m_MapVo != null)
+        {
+            InitMapTiles(m_MapVo, isEditor);
+        }
         var camera = mapRoot.Find("GameCamera").GetComponent<Camera>();
         var appType = Model<UserModel, UserModelEventType>.Instance.AppPlatformType;
         if(appType == AppPlatformType.PC)
@@ -226,10 +230,6 @@ public class MapModel : Model<MapModel, MapModelEventType>, IMap
         else
         {
             Singleton<CameraManager>.Instance.Init(camera, 1.5f, 4f, 6f);
-        }
-        if (m_MapVo != null)
-        {
-            InitMapTiles(m_MapVo, isEditor);
         }
     }
 

@@ -73,7 +73,6 @@ public class GameLogicManager : Singleton<GameLogicManager>
         Model<WildEnemyModel, WildEnemyModelEvent>.Instance.Init();
         Model<PushRewardModel, PushRewardModelEventType>.Instance.Init();
         Singleton<RewardPopManager>.Instance.Init();
-        Singleton<InputManager>.Instance.Init(InputType.Common);
         RecoverDefaultMenuState();
     }
 
