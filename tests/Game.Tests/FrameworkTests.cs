@@ -28,9 +28,9 @@ public class FrameworkTests
         Assert.Equal(BuildType.Home, home.Type);
         Assert.Equal(2, home.Width);
         Assert.Equal(5f, home.DismantleTime);
-        Assert.Equal(20, home.Limit[1]);
-        Assert.Equal(new[] { 1 }, home.Parents);
-        Assert.Null(home.Produces);
+        Assert.Equal(10, home.Limit[0]);
+        Assert.Null(home.Parents);
+        Assert.Equal(new[] { 101, 102 }, BuildConfigLO.Get(20).Produces);
         LaMgr.LanguageType = LanguageType.English;
         Assert.Equal("Home", home.Name);
         LaMgr.LanguageType = LanguageType.Chinese;
