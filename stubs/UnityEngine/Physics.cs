@@ -1,4 +1,4 @@
-// Stand-in for Unity's 2D and 3D physics components: colliders and rigidbodies as data, overlap queries from their shapes; no simulation.
+// Stand-in for Unity's 2D and 3D physics components: colliders and rigidbodies as data, overlap queries from their shapes, trigger messages when 3D colliders start or stop touching; no simulation of motion.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -64,6 +64,43 @@ namespace UnityEngine
     public class MeshCollider : Collider { public Mesh sharedMesh; public bool convex; internal override Bounds LocalBounds => sharedMesh != null ? sharedMesh.bounds : base.LocalBounds; }
     public static class Physics
     {
+        static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
+
+        // as Unity's physics after each fixed step: OnTriggerEnter/OnTriggerExit to the behaviours of both objects when a trigger starts or stops touching another collider
+        internal static void SendTriggers()
+        {
+            var all = Object.FindObjectsOfType<Collider>().Where(c => c.enabled && c.gameObject.activeInHierarchy).ToArray();
+            var now = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < all.Length; i++)
+                for (int j = i + 1; j < all.Length; j++)
+                    if ((all[i].isTrigger || all[j].isTrigger) && all[i].gameObject != all[j].gameObject && Touch(all[i], all[j])) now.Add((all[i], all[j]));
+            foreach (var p in now) if (!s_Touching.Contains(p)) { Send(p.Item1, "OnTriggerEnter", p.Item2); Send(p.Item2, "OnTriggerEnter", p.Item1); }
+            foreach (var p in s_Touching) if (!now.Contains(p)) { Send(p.Item1, "OnTriggerExit", p.Item2); Send(p.Item2, "OnTriggerExit", p.Item1); }
+            s_Touching = now;
+        }
+        static void Send(Collider c, string message, Collider other)
+        {
+            if (Object.Alive(c)) foreach (var b in c.gameObject.GetComponents<MonoBehaviour>()) PlayerLoopRunner.CallByName(b, message, other);
+        }
+        static bool Touch(Collider a, Collider b)
+        {
+            if (a is SphereCollider sa && b is SphereCollider sb)
+            {
+                float r = Radius(sa) + Radius(sb);
+                return (sa.bounds.center - sb.bounds.center).sqrMagnitude <= r * r;
+            }
+            if (b is SphereCollider) (a, b) = (b, a);
+            var box = b.bounds;
+            if (a is SphereCollider sphere)
+            {
+                var c = sphere.bounds.center; var q = Vector3.Max(box.min, Vector3.Min(c, box.max));
+                return (q - c).sqrMagnitude <= Radius(sphere) * Radius(sphere);
+            }
+            var ab = a.bounds;
+            return ab.min.x <= box.max.x && ab.max.x >= box.min.x && ab.min.y <= box.max.y && ab.max.y >= box.min.y && ab.min.z <= box.max.z && ab.max.z >= box.min.z;
+        }
+        static float Radius(SphereCollider s) => s.radius * Mathf.Abs(s.transform.lossyScale.x);
+
         // colliders whose bounds come within radius of the centre
         public static Collider[] OverlapSphere(Vector3 center, float radius, int layerMask = -1) =>
             Object.FindObjectsOfType<Collider>().Where(c => ((1 << c.gameObject.layer) & layerMask) != 0).Where(c =>

@@ -84,7 +84,7 @@ namespace UnityEngine
             while (Time.fixedDeltaTime > 0 && s_FixedAccum >= Time.fixedDeltaTime - 1e-6f)
             {
                 s_FixedAccum -= Time.fixedDeltaTime; Time.s_FixedTime += Time.fixedDeltaTime; Time.s_InFixed = true;
-                try { foreach (var b in Behaviours()) if (Running(b)) Call(b, "FixedUpdate"); } finally { Time.s_InFixed = false; }
+                try { foreach (var b in Behaviours()) if (Running(b)) Call(b, "FixedUpdate"); Physics.SendTriggers(); } finally { Time.s_InFixed = false; }
             }
             foreach (var b in Behaviours()) if (Running(b)) Call(b, "Update");
             RunInvokes();

@@ -6,22 +6,37 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+/// <summary>
+/// Loads the shipped LocalData once for the tests that run in this process, through LocalDataMgr.Load and UpdateManager ticks
+/// </summary>
+public static class LocalData
+{
+    public static int CallbackTick = -1;
+
+    static LocalData()
+    {
+        int ticks = 0;
+        Singleton<LocalDataMgr>.Instance.Load(() => CallbackTick = ticks);
+        for (int i = 0; i < 200 && CallbackTick < 0; i++)
+        {
+            ticks++;
+            Singleton<UpdateManager>.Instance.OnUpdate(0.02f);
+            Thread.Sleep(5);
+        }
+    }
+
+    public static void Ensure()
+    {
+    }
+}
+
 public class FrameworkTests
 {
     [Fact]
     public void LocalDataLoadsTheShippedTablesAndCallsBackOnAnUpdateTick()
     {
-        int ticks = 0;
-        int calledAtTick = -1;
-        Singleton<LocalDataMgr>.Instance.Load(() => calledAtTick = ticks);
-        for (int i = 0; i < 200 && calledAtTick < 0; i++)
-        {
-            Assert.False(calledAtTick >= 0);
-            ticks++;
-            Singleton<UpdateManager>.Instance.OnUpdate(0.02f);
-            Thread.Sleep(5);
-        }
-        Assert.True(calledAtTick > 0);
+        LocalData.Ensure();
+        Assert.True(LocalData.CallbackTick > 0);
         Assert.True(Singleton<LocalDataMgr>.Instance.HasInited);
 
         var home = BuildConfigLO.Get(2);
