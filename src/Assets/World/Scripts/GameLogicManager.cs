@@ -37,25 +37,34 @@ public class GameLogicManager : Singleton<GameLogicManager>
     /// </summary>
     public void InitModels()
     {
-        var system = Model<SystemModel, BaseModelEvent>.Instance;
-        var user = Model<UserModel, UserModelEventType>.Instance;
-        var wallet = Model<WalletModel, WalletModelEvent>.Instance;
-        var battle = Model<BattleModel, BaseModelEvent>.Instance;
-        var defense = Model<DefenseModel, DefenseModelEventType>.Instance;
-        var map = Model<MapModel, MapModelEventType>.Instance;
-        var build = Model<BuildModel, BuildModelEventType>.Instance;
-        var item = Model<ItemModel, BaseModelEvent>.Instance;
-        var job = Model<JobModel, BaseModelEvent>.Instance;
-        var risker = Model<RiskerModel, RiskerModelEvent>.Instance;
-        var cave = Model<CaveModel, CaveModelEventType>.Instance;
-        var explore = Model<ExploreModel, ExploreModelEventType>.Instance;
-        var visitor = Model<VisitorModel, VisitorModelEventType>.Instance;
-        var wild = Model<WildEnemyModel, WildEnemyModelEvent>.Instance;
-        var reward = Model<RewardModel, BaseModelEvent>.Instance;
-        var buff = Model<PlayerBuffModel, PlayerBuffModelEventType>.Instance;
-        var push = Model<PushRewardModel, PushRewardModelEventType>.Instance;
-        var task = Model<TaskModel, TaskModelEvent>.Instance;
-        var guide = Model<GuideModel, GuideModelEventType>.Instance;
+        IModel[] models =
+        {
+            Model<VersionUpperModel, BaseModelEvent>.Instance,
+            Model<SystemModel, BaseModelEvent>.Instance,
+            Model<UserModel, UserModelEventType>.Instance,
+            Model<WalletModel, WalletModelEvent>.Instance,
+            Model<BattleModel, BaseModelEvent>.Instance,
+            Model<DefenseModel, DefenseModelEventType>.Instance,
+            Model<MapModel, MapModelEventType>.Instance,
+            Model<BuildModel, BuildModelEventType>.Instance,
+            Model<ItemModel, BaseModelEvent>.Instance,
+            Model<JobModel, BaseModelEvent>.Instance,
+            Model<RiskerModel, RiskerModelEvent>.Instance,
+            Model<CaveModel, CaveModelEventType>.Instance,
+            Model<ExploreModel, ExploreModelEventType>.Instance,
+            Model<VisitorModel, VisitorModelEventType>.Instance,
+            Model<WildEnemyModel, WildEnemyModelEvent>.Instance,
+            Model<RewardModel, BaseModelEvent>.Instance,
+            Model<PlayerBuffModel, PlayerBuffModelEventType>.Instance,
+            Model<PushRewardModel, PushRewardModelEventType>.Instance,
+            Model<TaskModel, TaskModelEvent>.Instance,
+            Model<GuideModel, GuideModelEventType>.Instance,
+            Model<AdModel, AdModelEventType>.Instance,
+        };
+        for (int i = 0; i < models.Length; i++)
+        {
+            Singleton<ModelManager>.Instance.AddModel(models[i]);
+        }
         Singleton<ModelManager>.Instance.InitModelCacheData();
     }
 
