@@ -126,13 +126,25 @@ public static class StartProgram
         return float.Parse(word, CultureInfo.InvariantCulture);
     }
 
-    // a node by its path from a root object, as `screen` prints it
+    // a node by its path from a root object, as `screen` prints it; NAME[i] is the i-th of the siblings named NAME
     public static GameObject Find(string path)
     {
-        var names = path.Split('/', 2);
-        var root = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.parent == null && t.name == names[0]);
-        var node = root != null && names.Length > 1 ? root.Find(names[1]) : root;
-        return node != null ? node.gameObject : null;
+        Transform node = null;
+        foreach (var segment in path.Split('/'))
+        {
+            int bracket = segment.IndexOf('[');
+            string name = bracket < 0 ? segment : segment.Substring(0, bracket);
+            int index = bracket < 0 ? 0 : int.Parse(segment.Substring(bracket + 1, segment.Length - bracket - 2));
+            var nodes = node == null
+                ? UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
+                : Enumerable.Range(0, node.childCount).Select(node.GetChild);
+            node = nodes.Where(t => t.name == name).ElementAtOrDefault(index);
+            if (node == null)
+            {
+                return null;
+            }
+        }
+        return node.gameObject;
     }
 
     private static void Print(GameObject go, TextWriter output)
@@ -168,6 +180,11 @@ public static class StartProgram
 
     private static string PathOf(Transform t)
     {
-        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        if (t.parent == null)
+        {
+            return t.name;
+        }
+        var twins = Enumerable.Range(0, t.parent.childCount).Select(t.parent.GetChild).Where(c => c.name == t.name).ToList();
+        return PathOf(t.parent) + "/" + t.name + (twins.Count > 1 ? "[" + twins.IndexOf(t) + "]" : "");
     }
 }

@@ -108,7 +108,8 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-        public Component AddComponent(Type type)
+        public Component AddComponent(Type type) => AddComponent(type, false);
+        Component AddComponent(Type type, bool made)
         {
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 }) if (t != null && GetComponent(t) == null) AddComponent(t);
@@ -119,8 +120,21 @@ namespace UnityEngine
             }
             var c = Component.Create(type, this);
             m_Components.Add(c);
+            if (made && c is MonoBehaviour && type.Assembly != typeof(Object).Assembly) MakeReferences(c);
             if (!m_IsAsset && activeInHierarchy && c is MonoBehaviour mb) PlayerLoopRunner.Activate(mb);
             return c;
+        }
+        // a behaviour made on a placeholder gets its unset serialized references to objects or engine components as made children named after the field, as the missing prefab has them set
+        void MakeReferences(Component c)
+        {
+            for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsDefined(typeof(NonSerializedAttribute), false) && f.GetValue(c) == null
+                        && (f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == typeof(Object).Assembly && !f.FieldType.IsAbstract))
+                    {
+                        var child = transform.Find(f.Name).gameObject;
+                        f.SetValue(c, f.FieldType == typeof(GameObject) ? child : child.GetComponent(f.FieldType));
+                    }
         }
 
         bool MakeOnAsk(Type t) => m_Placeholder && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && !t.ContainsGenericParameters;
@@ -128,7 +142,7 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             foreach (var c in m_Components) if (type.IsInstanceOfType(c)) return c;
-            return MakeOnAsk(type) ? AddComponent(type) : null;
+            return MakeOnAsk(type) ? AddComponent(type, true) : null;
         }
         public T[] GetComponents<T>() => m_Components.OfType<T>().ToArray();
         public Component[] GetComponents(Type type) => m_Components.Where(type.IsInstanceOfType).ToArray();

@@ -152,12 +152,27 @@ namespace UnityEngine
             if (typeof(ScriptableObject).IsAssignableFrom(type))
                 return File.Exists(file + ".json") ? ReadScriptable(File.ReadAllText(file + ".json"), type) : null;
             if (type == typeof(TextAsset)) return null;
+            if ((type == typeof(Object) || type == typeof(GameObject)) && File.Exists(file + ".prefab.json")) return ReadPrefab(Path.GetFileName(path), JsonConvert.DeserializeObject<PrefabNode>(File.ReadAllText(file + ".prefab.json")), null);
             if (type == typeof(Object) || type == typeof(GameObject)) return GameObject.CreatePlaceholder(Path.GetFileName(path), true);
             if (!type.IsAbstract && typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
                 return (Object)Activator.CreateInstance(type);
             if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
                 return GameObject.CreatePlaceholder(Path.GetFileName(path), true).GetComponent(type);
             return null;
+        }
+        // a prefab whose code walks its content (not only looks nodes up by name) is a JSON tree of named nodes, each with its components (type name: serialized fields); each node still answers as a placeholder
+        class PrefabNode { public Dictionary<string, Newtonsoft.Json.Linq.JObject> components = new Dictionary<string, Newtonsoft.Json.Linq.JObject>(); public Dictionary<string, PrefabNode> children = new Dictionary<string, PrefabNode>(); }
+        static GameObject ReadPrefab(string name, PrefabNode node, Transform parent)
+        {
+            var go = GameObject.CreatePlaceholder(name, true);
+            if (parent != null) go.transform.Attach(parent, false);
+            foreach (var kv in node.components)
+            {
+                var c = go.AddComponent(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(kv.Key)).First(t => t != null));
+                if (kv.Value != null) JsonConvert.PopulateObject(kv.Value.ToString(), c, new JsonSerializerSettings { ContractResolver = new SerializedFieldsResolver(), Converters = { new AssetRefConverter() } });
+            }
+            foreach (var kv in node.children) ReadPrefab(kv.Key, kv.Value, go.transform);
+            return go;
         }
         static Object ReadScriptable(string json, Type type)
         {

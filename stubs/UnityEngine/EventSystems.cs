@@ -97,7 +97,7 @@ namespace UnityEngine.EventSystems
         {
             if (target == null) return false;
             var hs = Handlers<T>(target).ToArray();
-            foreach (var h in hs) functor(h, data);
+            foreach (var h in hs) try { functor(h, data); } catch (Exception e) { Debug.LogException(e); } // as Unity: a handler's exception is logged
             return hs.Length > 0;
         }
         public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData data, Action<T, BaseEventData> functor) where T : IEventSystemHandler

@@ -50,6 +50,8 @@ namespace UnityEngine
         public static Vector2 insideUnitCircle { get { float a = value * 2f * Mathf.PI, r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); } }
     }
 
+    // saved as its fields, as Unity serializes it
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public struct Vector2 : IEquatable<Vector2>
     {
         public float x, y;
@@ -86,6 +88,8 @@ namespace UnityEngine
         public override string ToString() => $"({x:F1}, {y:F1})";
     }
 
+    // saved as its fields, as Unity serializes it
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public struct Vector3 : IEquatable<Vector3>
     {
         public float x, y, z;
@@ -128,6 +132,8 @@ namespace UnityEngine
         public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
     }
 
+    // saved as its fields, as Unity serializes it
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public struct Vector2Int : IEquatable<Vector2Int>
     {
         public int x, y;
@@ -159,6 +165,8 @@ namespace UnityEngine
         public override string ToString() => $"({x}, {y})";
     }
 
+    // saved as its fields, as Unity serializes it
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public struct Vector3Int : IEquatable<Vector3Int>
     {
         public int x, y, z;
@@ -181,6 +189,8 @@ namespace UnityEngine
         public override string ToString() => $"({x}, {y}, {z})";
     }
 
+    // saved as its fields, as Unity serializes it
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public struct Quaternion : IEquatable<Quaternion>
     {
         public float x, y, z, w;
@@ -226,6 +236,8 @@ namespace UnityEngine
         public override string ToString() => $"({x:F1}, {y:F1}, {z:F1}, {w:F1})";
     }
 
+    // saved as its fields, as Unity serializes it
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public struct Color : IEquatable<Color>
     {
         public float r, g, b, a;
@@ -261,6 +273,8 @@ namespace UnityEngine
         public static string ToHtmlStringRGB(Color c) => $"{B(c.r):X2}{B(c.g):X2}{B(c.b):X2}";
     }
 
+    // saved as its fields, as Unity serializes it
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public struct Rect : IEquatable<Rect>
     {
         public float x, y, width, height;
@@ -288,6 +302,8 @@ namespace UnityEngine
         public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
     }
 
+    // saved as its fields, as Unity serializes it
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public struct RectInt : IEquatable<RectInt>
     {
         public int x, y, width, height;
@@ -313,6 +329,8 @@ namespace UnityEngine
         public override string ToString() => $"(x:{x}, y:{y}, width:{width}, height:{height})";
     }
 
+    // saved as its fields, as Unity serializes it
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public struct Bounds
     {
         public Vector3 center, extents;

@@ -189,7 +189,10 @@ namespace UnityEngine.UI
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
         public class ScrollRectEvent : UnityEvent<Vector2> { }
-        public RectTransform content, viewport;
+        public RectTransform viewport;
+        RectTransform m_Content;
+        // a blank placeholder's scroll view makes its Content child on first ask, as a real prefab has one
+        public RectTransform content { get => m_Content != null || !gameObject.m_Placeholder ? m_Content : (m_Content = transform.Find("Content") as RectTransform); set => m_Content = value; }
         public bool horizontal = true, vertical = true, inertia = true;
         public MovementType movementType = MovementType.Elastic;
         public float elasticity = 0.1f, decelerationRate = 0.135f, scrollSensitivity = 1f;

@@ -4,7 +4,7 @@ using Map;
 using UnityEngine;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+// the in-process tests share the game's singletons, so they stay in one class; the start-program tests run their own processes in parallel
 
 /// <summary>
 /// Loads the shipped LocalData once for the tests that run in this process, through LocalDataMgr.Load and UpdateManager ticks

@@ -386,7 +386,7 @@ public class MapManager : Singleton<MapManager>
             List<MapPartVo> partVoList = Model<MapModel, MapModelEventType>.Instance.MapVo.MapParts;
             for (int i = 0, max = partVoList.Count; i < max; i++)
             {
-                if (partVoList[i].Type == MapPartType.Unknown)
+                if (partVoList[i].Type == MapPartType.Enabled)
                 {
                     count++;
                 }

@@ -57,8 +57,8 @@ public class GameLogicManager : Singleton<GameLogicManager>
             Model<RewardModel, BaseModelEvent>.Instance,
             Model<PlayerBuffModel, PlayerBuffModelEventType>.Instance,
             Model<PushRewardModel, PushRewardModelEventType>.Instance,
-            Model<TaskModel, TaskModelEvent>.Instance,
             Model<GuideModel, GuideModelEventType>.Instance,
+            Model<TaskModel, TaskModelEvent>.Instance,
             Model<AdModel, AdModelEventType>.Instance,
         };
         for (int i = 0; i < models.Length; i++)

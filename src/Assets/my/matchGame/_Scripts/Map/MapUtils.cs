@@ -105,6 +105,9 @@ public class MapUtils
             case UnitType.Build:
             case UnitType.BuildTown:
             case UnitType.Furniture:
+            case UnitType.CenterBuild:
+            case UnitType.CommonBuild:
+            case UnitType.DefenseBuild:
                 return true;
             default:
                 return false;

@@ -1,0 +1,58 @@
+using Xunit;
+
+// visitors, push rewards, player buffs, tasks, guide, time: played through the start program
+public class TownTests
+{
+    private const string NewGame = "wait 3\nclick GameMain/UIRoot/LoginPanel/NewGameBtn\nwait 1\nclick GameMain/UIRoot/GameStartPanel/StartBtn\nwait 5\n";
+    private const string Talk = "click GameMain/UIRoot/GuidePanel/StoryTalk\nwait 1\n";
+
+    [Fact]
+    public void TaskMenuShowsTheFirstTask()
+    {
+        var output = StartTests.RunStart(NewGame + "screen GameMain/UIRoot/TaskMenuPanel\nquit\n");
+        Assert.Contains("TaskMenuPanel/NameText \"安家\"", output);
+        Assert.Contains("TaskMenuPanel/DescText \"建造一座住宅\"", output);
+    }
+
+    [Fact]
+    public void GuideTellsItsStoryThenPointsAtTheBuildButton()
+    {
+        var output = StartTests.RunStart(NewGame + "screen GameMain/UIRoot/GuidePanel\n" + Talk + Talk + "screen GameMain/UIRoot/GuidePanel\nquit\n");
+        Assert.Contains("GuidePanel/TalkContentText \"欢迎来到这片荒野，我们先安顿下来吧。\"", output);
+        Assert.Contains("GuidePanel/TipText \"点击建造按钮\"", output);
+        Assert.Contains("GuidePanel/GuideArrow", output);
+    }
+
+    [Fact]
+    public void StoryGivesAPlayerBuffShownWithItsTimeLeft()
+    {
+        var output = StartTests.RunStart(NewGame + Talk + Talk + "wait 2\nscreen GameMain/UIRoot/DateMenuPanel\nquit\n");
+        Assert.Matches("BuffScrollView/Content/BuffItem\\(Clone\\)/TimeText \"09:5\\d\"", output);
+    }
+
+    [Fact]
+    public void PushRewardPanelListsTheValidPushAndAsksForAnAd()
+    {
+        var output = StartTests.RunStart(NewGame + Talk + Talk + "screen GameMain/UIRoot/PushRewardPanel\nclick GameMain/UIRoot/PushRewardPanel/OnceScrollView/Content/OncePush(Clone)/PushItem\nwait 1\nquit\n");
+        Assert.Contains("PushRewardPanel/OnceScrollView/Content/OncePush(Clone)/PushItem", output);
+        Assert.DoesNotContain("MultiScrollView/Content/MultiPush", output);
+        Assert.Contains("广告没有填充", output);
+    }
+
+    [Fact]
+    public void SpeedButtonDoublesTimeAndTheDateTurns()
+    {
+        var output = StartTests.RunStart(NewGame + "click GameMain/UIRoot/DateMenuPanel/SpeedChangeBtn\nwait 125\nscreen GameMain/UIRoot/DateMenuPanel\nquit\n");
+        Assert.Contains("DateMenuPanel/x2", output);
+        Assert.Contains("第2天", output);
+    }
+
+    [Fact]
+    public void DiplomacyListsTheOpenTownAndSendsATeamThroughTheExplorePanel()
+    {
+        var output = StartTests.RunStart(NewGame + "click GameMain/UIRoot/BottomMenuPanel/DiplomacyBtn\nwait 1\nscreen GameMain/UIRoot/FriendshipPanel\nclick GameMain/UIRoot/FriendshipPanel/ScrollView/Content/TownItem(Clone)/ExploreBtn\nwait 1\nscreen GameMain/UIRoot/ExplorePanel\nquit\n");
+        Assert.Contains("TownItem(Clone)/NameText \"河湾镇\"", output);
+        Assert.DoesNotContain("北岭城", output);
+        Assert.Contains("ExplorePanel/TitleText \"出访城镇\"", output);
+    }
+}
