@@ -63,6 +63,8 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == m_Parent && (object)p == m_Parent) return;
+            // as Unity: a transform can't become a child of itself or of its own child (an error, nothing changes)
+            for (var t = p; (object)t != null; t = t.m_Parent) if ((object)t == this) { Debug.LogError("Cannot make " + m_GameObject.name + " a child of itself"); return; }
             bool was = m_GameObject.activeInHierarchy;
             Attach(p, worldPositionStays);
             if (!m_GameObject.m_IsAsset) PlayerLoopRunner.HierarchyActiveChanged(m_GameObject, was);

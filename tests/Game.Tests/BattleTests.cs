@@ -30,4 +30,27 @@ public class BattleTests
         Assert.Contains("GoldValueText \"4.7K\"", output);
         Assert.Contains("ResearchValueText \"180\"", output);
     }
+
+    // accept an immigrant (he gets the new Home), build Home and Rally, send him to the locked part above: he walks to the battle, wins it, the rewards are written
+    [Fact]
+    public void ExploringALockedPartWinsTheBattleWritesTheRewardsAndUnlocksIt()
+    {
+        const string build = "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[{0}]\nwait 1\n" +
+            "mouse down {1}\nmouse up {1}\nwait 0.1\nmouse down {1}\nmouse up {1}\nwait 1\n";
+        var output = StartTests.RunStart(NewGame + "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
+            string.Format(build, 1, "798 605") + string.Format(build, 2, "960 560") + "mouse down 1176 479\nmouse up 1176 479\nwait 1\n" +
+            "click GameMain/UIRoot/ExplorePanel/ScrollView/Content/ActorInfo(Clone)\nwait 0.5\nclick GameMain/UIRoot/ExplorePanel/StartBtn\nwait 90\nscreen GameMain/UIRoot/BattleResultPanel\n" +
+            "click GameMain/UIRoot/BattleResultPanel/CloseBtn\nwait 1\nmouse down 1176 479\nmouse up 1176 479\nwait 1\nscreen\nquit\n");
+        Assert.Contains("BattleResultPanel/ResearchValueText \"研究点+20", output);
+        Assert.Contains("ResearchValueText \"250\"", output);
+        Assert.DoesNotContain("ExplorePanel/TitleText", output);
+        Assert.DoesNotContain("Exception", output);
+    }
+
+    [Fact]
+    public void WildEnemiesWalkToTheRecruitBuildingAndAttackIt()
+    {
+        var output = StartTests.RunStart(NewGame + "wait 260\nquit\n");
+        Assert.Matches("【哥布林\\d+】攻击【招募中心1】", output);
+    }
 }

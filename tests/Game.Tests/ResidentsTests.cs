@@ -1,3 +1,4 @@
+using System;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -7,6 +8,18 @@ public class ResidentsTests
     // tap the Recruit building (the camera starts centred on it), accept the first immigrant, close the panel
     const string Accept = "mouse down 960 540\nmouse up 960 540\nwait 1\nscreen GameMain/UIRoot/ImmigrantPanel\n" +
         "click GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n";
+    // a Home at (12,16) (the resident moves in) and a Farm at (14,16) beside the road: select, tap a tile, tap it again
+    const string Town = "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" +
+        "mouse down 744 575\nmouse up 744 575\nwait 0.1\nmouse down 744 575\nmouse up 744 575\nwait 1\n" +
+        "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ToggleBtns/ToggleItem(Clone)[1]\nwait 0.5\n" +
+        "click GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\nmouse down 960 750\nmouse up 960 750\nwait 0.1\nmouse down 960 750\nmouse up 960 750\nwait 1\n";
+    const string TapFarm = "mouse down 959 691\nmouse up 959 691\nwait 1\n";
+    const string SeeResident = "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 1\nclick GameMain/UIRoot/ResidentPanel/SurvivalInfo/ScrollView/Content/ActorInfo(Clone)/SeeSign\nwait 1\n";
+    // the town with a Smithy at (16,16) too, two game days later
+    static readonly Lazy<string> TwoDays = new Lazy<string>(() => StartTests.RunStart(NewGame + Accept + Town +
+        "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ToggleBtns/ToggleItem(Clone)[1]\nwait 0.5\n" +
+        "click GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[2]\nwait 1\nmouse down 1068 810\nmouse up 1068 810\nwait 0.1\nmouse down 1068 810\nmouse up 1068 810\nwait 1\n" +
+        "wait 480\n" + SeeResident + "screen GameMain/UIRoot/ActorPanel\nquit\n"));
 
     [Fact]
     public void AcceptingAnImmigrantAtTheRecruitBuildingAddsAResidentForGold()
@@ -38,5 +51,40 @@ public class ResidentsTests
         Assert.Contains("InfoText \"确定要驱逐这位居民吗？\"", output);
         Assert.DoesNotMatch(@"ActorTransform/[^/\n]+ at", output);
         Assert.Contains("ResidentValueText \"0/5\"", output);
+    }
+
+    [Fact]
+    public void AFarmWorkerMakesTheRecipeSetByTheProduceButtonIntoTheStore()
+    {
+        var output = StartTests.RunStart(NewGame + Accept + Town + TapFarm + "click GameMain/UIRoot/BuildInfoPanel/ScrollView/Content/ProduceItem(Clone)[1]/ProduceBtn\nwait 0.5\n" +
+            "click GameMain/UIRoot/BuildInfoPanel/CloseBtn\nwait 30\n" + TapFarm + "screen GameMain/UIRoot/BuildInfoPanel/ScrollView/Content\nquit\n");
+        Assert.Contains("ProduceItem(Clone)[1]/ProduceNameText \"蔬菜\"", output);
+        Assert.Contains("ProduceItem(Clone)[0]/CapacityValueText \"0/10\"", output);
+        Assert.Matches("ProduceItem\\(Clone\\)\\[1\\]/CapacityValueText \"[1-9]/10\"", output);
+    }
+
+    [Fact]
+    public void NeedsFallAndTheResidentRestsAtHomeAndBuysFoodAtTheFarm()
+    {
+        // without rest and food, energy (-0.2/s) and satiation (-0.15/s) would be near 0 after 480 s
+        var output = TwoDays.Value;
+        Assert.True(int.Parse(Regex.Match(output, "ActorPanel/EnergyValue \"(\\d+)\"").Groups[1].Value) > 30, output);
+        Assert.True(int.Parse(Regex.Match(output, "ActorPanel/SatiationValue \"(\\d+)\"").Groups[1].Value) > 40, output);
+        // 100 gold less a 30 sword and a 10 bread
+        Assert.Contains("ActorPanel/GoldValueText \"60\"", output);
+    }
+
+    [Fact]
+    public void AResidentBuysABetterWeaponMadeAtTheSmithy()
+    {
+        Assert.Contains("ActorPanel/WeaponItem/NameText \"木剑\"", TwoDays.Value);
+    }
+
+    [Fact]
+    public void AResidentRepairsABuildingDamagedByWildEnemies()
+    {
+        var output = TwoDays.Value;
+        Assert.Contains("攻击【招募中心1】", output);
+        Assert.Contains("ActorPanel/BehaviorDesc \"修理建筑\"", output);
     }
 }

@@ -5,6 +5,10 @@ public class TownTests
 {
     private const string NewGame = "wait 3\nclick GameMain/UIRoot/LoginPanel/NewGameBtn\nwait 1\nclick GameMain/UIRoot/GameStartPanel/StartBtn\nwait 5\n";
     private const string Talk = "click GameMain/UIRoot/GuidePanel/StoryTalk\nwait 1\n";
+    // unlock the Hotel in the build menu for research and build it beside the road at tile (13,16): the camera starts on the Recruit building
+    private const string Hotel = "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[7]\nwait 1\n" +
+        "click GameMain/UIRoot/AlertPanel/SureBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[3]\nwait 1\n" +
+        "mouse down 798 605\nmouse up 798 605\nwait 0.1\nmouse down 798 605\nmouse up 798 605\nwait 1\n";
 
     [Fact]
     public void TaskMenuShowsTheFirstTask()
@@ -54,5 +58,18 @@ public class TownTests
         Assert.Contains("TownItem(Clone)/NameText \"河湾镇\"", output);
         Assert.DoesNotContain("北岭城", output);
         Assert.Contains("ExplorePanel/TitleText \"出访城镇\"", output);
+    }
+
+    [Fact]
+    public void WinningTheRoadToTheFirstTownSendsAVisitorBusToTheHotelThatLeavesAgain()
+    {
+        // hotel at (13,16), an immigrant, a home at (15,16) and the rally point at (16,13); the resident opens the road to the town
+        const string tap = "mouse down {0}\nmouse up {0}\nwait 0.1\nmouse down {0}\nmouse up {0}\nwait 1\n";
+        const string build = "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[{0}]\nwait 1\n";
+        var output = StartTests.RunStart(NewGame + "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)[0]/AcceptBtn\nwait 1\n" +
+            "click GameMain/UIRoot/ImmigrantPanel/CloseBtn\nwait 1\n" + Hotel + string.Format(build, 1) + string.Format(tap, "1014 776") + string.Format(build, 2) + string.Format(tap, "1230 717") +
+            "click GameMain/UIRoot/BottomMenuPanel/DiplomacyBtn\nwait 1\nclick GameMain/UIRoot/FriendshipPanel/ScrollView/Content/TownItem(Clone)/ExploreBtn\nwait 1\n" +
+            "click GameMain/UIRoot/ExplorePanel/ScrollView/Content/ActorInfo(Clone)\nwait 0.2\nclick GameMain/UIRoot/ExplorePanel/StartBtn\nwait 330\nquit\n");
+        Assert.Matches(@"【Bus(\d+)】回收\s+【Visitor\d+】回收", output);
     }
 }

@@ -10,6 +10,7 @@ public class VisitorJobParser : IJobParser
         m_Proxy = proxy;
         m_Proxy.AddEventListener(BuildUpdateType.CoolTimeComplete, CoolTimeCompleteHandler);
         Model<VisitorModel, VisitorModelEventType>.Instance.AddEventListener(VisitorModelEventType.RemoveVisitorGroup, RemoveVisitorGroupHandler);
+        Model<VisitorModel, VisitorModelEventType>.Instance.AddEventListener(VisitorModelEventType.ExploreComplete, ExploreCompleteHandler);
 
         VisitorGroupVo group = Model<VisitorModel, VisitorModelEventType>.Instance.GetVisitorGroupVo(m_Proxy.Id);
         if (group != null)
@@ -98,6 +99,12 @@ public class VisitorJobParser : IJobParser
         m_Proxy.SetCoolTime(now, now + coolTime);
     }
 
+    // 首个城镇打通时先连上酒店、后解锁：解锁后再派车
+    private void ExploreCompleteHandler(IEventListener<VisitorModelEventType> target, object args)
+    {
+        UpdateJobState();
+    }
+
     private void CoolTimeCompleteHandler(IEventListener<BuildUpdateType> target, object args)
     {
         UpdateJobState();
@@ -146,6 +153,7 @@ public class VisitorJobParser : IJobParser
             m_Proxy.RemoveEventListener(BuildUpdateType.CoolTimeComplete, CoolTimeCompleteHandler);
         }
         Model<VisitorModel, VisitorModelEventType>.Instance.RemoveEventListener(VisitorModelEventType.RemoveVisitorGroup, RemoveVisitorGroupHandler);
+        Model<VisitorModel, VisitorModelEventType>.Instance.RemoveEventListener(VisitorModelEventType.ExploreComplete, ExploreCompleteHandler);
         m_Proxy = null;
     }
 }

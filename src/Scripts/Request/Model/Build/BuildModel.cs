@@ -362,6 +362,7 @@ public class BuildModel : Model<BuildModel, BuildModelEventType>
         vo.BaseId = lo.id;
         vo.IsoPosition = isoPosition;
         vo.Direction = RandomUtils.GetRandomHit(0.5f)? DirectionType.Left: DirectionType.Right;
+        vo.ProVo = Model<BattleModel, BaseModelEvent>.Instance.GetBuildProVo(lo.Type, 1);
         return vo;
     }
 
@@ -708,7 +709,7 @@ public class BuildModel : Model<BuildModel, BuildModelEventType>
             Model<VisitorModel, VisitorModelEventType>.Instance.RemoveVisitorGroup(id);
         }
 
-        Singleton<MapManager>.Instance.RemoveUnit(proxy);
+        Singleton<MapManager>.Instance.RemoveUnit(proxy, true);
 
         Singleton<MapManager>.Instance.UpdateActorAi();
     }

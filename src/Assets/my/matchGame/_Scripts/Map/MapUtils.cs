@@ -88,6 +88,8 @@ public class MapUtils
         {
             case UnitType.Actor:
             case UnitType.Risker:
+            case UnitType.Visitor:
+            case UnitType.VisitorBus:
             case UnitType.Box:
             case UnitType.BossEnemy:
             case UnitType.AutoEnemy:
