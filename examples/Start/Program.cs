@@ -97,6 +97,46 @@ public static class StartProgram
                 EventSystem.Click(target);
                 PlayerLoopRunner.Step();
                 break;
+            case "press":
+            case "release":
+                target = Find(words[1]);
+                if (target == null)
+                {
+                    output.WriteLine("no node " + words[1]);
+                    break;
+                }
+                if (words[0] == "press")
+                {
+                    EventSystem.Press(target);
+                }
+                else
+                {
+                    EventSystem.Release(target);
+                }
+                PlayerLoopRunner.Step();
+                break;
+            case "type":
+                // the player focuses the field, types the text (the rest of the line) and leaves it
+                var field = Find(words[1])?.GetComponents<InputField>().FirstOrDefault();
+                if (field == null)
+                {
+                    output.WriteLine("no input field " + words[1]);
+                    break;
+                }
+                var parts = line.Trim().Split(' ', 3);
+                field.ActivateInputField();
+                field.text = parts.Length > 2 ? parts[2] : "";
+                field.DeactivateInputField();
+                PlayerLoopRunner.Step();
+                break;
+            case "scroll":
+                Input.SetScroll(Number(words[1]));
+                PlayerLoopRunner.Step();
+                break;
+            case "pause":
+                PlayerLoopRunner.Pause(Number(words[1]));
+                PlayerLoopRunner.Step();
+                break;
             case "mouse":
                 Input.SetMousePosition(Number(words[2]), Number(words[3]));
                 if (words[1] != "move")
@@ -170,6 +210,11 @@ public static class StartProgram
         if (go.GetComponentInParent<Canvas>() == null)
         {
             line.Append(" at ").Append(go.transform.position);
+        }
+        var camera = go.GetComponents<Camera>().FirstOrDefault();
+        if (camera != null)
+        {
+            line.Append(" size ").Append(camera.orthographicSize.ToString(CultureInfo.InvariantCulture));
         }
         output.WriteLine(line);
         for (int i = 0; i < go.transform.childCount; i++)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems and UnityEngine.Events: pointer handlers, PointerEventData, EventSystem (Click delivers down/up/click, bubbling to parents), UnityEvent.
+// Stand-in for UnityEngine.EventSystems and UnityEngine.Events: pointer handlers, PointerEventData, EventSystem (Click delivers down/up/click, bubbling to parents; Press and Release split it), UnityEvent.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -139,7 +139,11 @@ namespace UnityEngine.EventSystems
         }
 
         // stand-in only: a left click on go, as Unity's input module delivers it: enter, down, up, click, each to the nearest handler up the parents
-        public static void Click(GameObject go)
+        public static void Click(GameObject go) { Press(go); Release(go); }
+
+        static PointerEventData s_Pressed;
+        // stand-in only: the left button goes down on go (enter, down) and stays down until Release
+        public static void Press(GameObject go)
         {
             if (go == null || !go.activeInHierarchy) return;
             s_Over = go; s_OverFrame = Time.frameCount;
@@ -150,9 +154,19 @@ namespace UnityEngine.EventSystems
             var d = new PointerEventData(current) { button = PointerEventData.InputButton.Left, position = pos, pressPosition = pos, pointerCurrentRaycast = rr, pointerPressRaycast = rr, clickCount = 1, clickTime = Time.unscaledTime, eligibleForClick = true };
             d.pointerEnter = ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerEnterHandler) ?? go;
             var press = ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerDownHandler);
-            var clickTarget = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
-            d.pointerPress = press ?? clickTarget; d.rawPointerPress = go;
+            d.pointerPress = press ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go); d.rawPointerPress = go;
+            s_Pressed = d;
+        }
+
+        // stand-in only: the left button comes up over go: up to the pressed handler, click if go's click handler is the pressed one, exit
+        public static void Release(GameObject go)
+        {
+            var d = s_Pressed;
+            s_Pressed = null;
+            if (d == null || go == null) return;
+            s_Over = go; s_OverFrame = Time.frameCount;
             ExecuteEvents.Execute(d.pointerPress, d, ExecuteEvents.pointerUpHandler);
+            var clickTarget = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
             if (clickTarget != null && (d.pointerPress == clickTarget)) ExecuteEvents.Execute(clickTarget, d, ExecuteEvents.pointerClickHandler);
             ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerExitHandler);
         }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop: message calls (Awake/OnEnable/Start/Update...), coroutines, Invoke, deferred Destroy, Time; PlayerLoopRunner is the stand-in-only driver.
+// Stand-in for Unity's player loop: message calls (Awake/OnEnable/Start/Update...), coroutines, Invoke, deferred Destroy, Time; PlayerLoopRunner is the stand-in-only driver (frames, and Pause: the app in the background).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -112,6 +112,14 @@ namespace UnityEngine
             foreach (var b in Behaviours()) if (b.m_Awoken) Call(b, "OnApplicationQuit");
             PlayerPrefs.Save();
             foreach (var g in GameObject.LiveObjects()) if (g.transform.m_Parent == null) DestroyNow(g);
+        }
+
+        // stand-in only: the app goes to the background for that long and comes back; no frame runs, the real time moves on
+        public static void Pause(float seconds)
+        {
+            foreach (var b in Behaviours()) if (b.m_Awoken) Call(b, "OnApplicationPause", true);
+            Time.s_Unscaled += seconds;
+            foreach (var b in Behaviours()) if (b.m_Awoken) Call(b, "OnApplicationPause", false);
         }
 
         // stand-in only: forgets every object, coroutine, tween, scene and the clock, without calling the game

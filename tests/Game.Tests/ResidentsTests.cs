@@ -43,6 +43,19 @@ public class ResidentsTests
     }
 
     [Fact]
+    public void NamesTypedInTheNameFieldsNameTheTownAndAResident()
+    {
+        const string field = "GameMain/UIRoot/GameStartPanel/NameInputField", rename = "GameMain/UIRoot/RenamePanel/";
+        var output = StartTests.RunStart("wait 3\nclick GameMain/UIRoot/LoginPanel/NewGameBtn\nwait 1\ntype " + field + "\nclick GameMain/UIRoot/GameStartPanel/StartBtn\nwait 0.5\n" +
+            "screen GameMain/UIRoot/PopMsgPanel\ntype " + field + " 石头镇\nclick GameMain/UIRoot/GameStartPanel/StartBtn\nwait 5\n" + Accept + SeeResident +
+            "click GameMain/UIRoot/ActorPanel/RenameBtn\nwait 0.5\ntype " + rename + "NameInputField 阿石\nclick " + rename + "SureBtn\nwait 0.5\nscreen GameMain/UIRoot/ActorPanel\n" +
+            "click GameMain/UIRoot/ActorPanel/CloseBtn\nwait 0.5\nclick GameMain/UIRoot/BottomMenuPanel/TownBtn\nwait 1\nscreen GameMain/UIRoot/TownInfoPanel\nquit\n");
+        Assert.Contains("Text \"请输入城镇名称\"", output);
+        Assert.Contains("ActorPanel/ActorNameText \"阿石\"", output);
+        Assert.Contains("TownInfo/TownNameText \"石头镇\"", output);
+    }
+
+    [Fact]
     public void ExpellingAResidentFromTheActorPanelRemovesIt()
     {
         var output = StartTests.RunStart(NewGame + Accept + "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 1\n" +

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -96,6 +97,33 @@ public class SystemTests
         Assert.Equal(2, at.Count);
         Assert.NotEqual(at[0].Value, at[1].Value);
         Assert.Contains("\"Screen:1920  1080\"", output);
+    }
+
+    [Fact]
+    public void TheScrollWheelZoomsTheCameraWithinItsLimits()
+    {
+        var output = StartTests.RunStart(NewGame + "scroll 1\nwait 1\nscreen MapRoot/GameCamera\nscroll 2\nwait 1\nscreen MapRoot/GameCamera\nscroll -5\nwait 1\nscreen MapRoot/GameCamera\nquit\n");
+        Assert.Equal(new[] { "3", "1.5", "4" }, Regex.Matches(output, "GameCamera at .* size (.*)").Select(m => m.Groups[1].Value));
+    }
+
+    [Fact]
+    public void HoldingTheGoldValueShowsItsTooltipUntilReleased()
+    {
+        var output = StartTests.RunStart(NewGame + "press " + Root + "BottomMenuPanel/GoldValueText\nwait 0.5\nscreen " + Root + "TooltipPanel\n"
+            + "release " + Root + "BottomMenuPanel/GoldValueText\nwait 0.5\nscreen " + Root + "TooltipPanel\nquit\n");
+        Assert.Contains("TooltipPanel/Text \"5000\"", output);
+        Assert.Single(Regex.Matches(output, "TooltipPanel/ToolTip\n"));
+    }
+
+    [Fact]
+    public void ComingBackAfterTwentyMinutesAwayGivesTheReLoginRewards()
+    {
+        var output = StartTests.RunStart(NewGame + "pause 300\nwait 0.5\nscreen\npause 1200\nwait 0.5\nscreen " + Root + "ReLoginRewardPanel\n"
+            + "click " + Root + "ReLoginRewardPanel/CloseBtn\nwait 0.5\nscreen " + Root + "BottomMenuPanel\nquit\n");
+        Assert.Single(Regex.Matches(output, Root + "ReLoginRewardPanel\n"));
+        Assert.Contains("ReLoginRewardPanel/DescText \"你离开了0h20m", output);
+        Assert.Contains("ReLoginRewardPanel/GoldValueText \"金币+50\"", output);
+        Assert.Contains("ResearchValueText \"205\"", output);
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 // visitors, push rewards, player buffs, tasks, guide, time: played through the start program
@@ -30,8 +31,10 @@ public class TownTests
     [Fact]
     public void StoryGivesAPlayerBuffShownWithItsTimeLeft()
     {
-        var output = StartTests.RunStart(NewGame + Talk + Talk + "wait 2\nscreen GameMain/UIRoot/DateMenuPanel\nquit\n");
-        Assert.Matches("BuffScrollView/Content/BuffItem\\(Clone\\)/TimeText \"09:5\\d\"", output);
+        // the device clock moves with the game's frames and with the time the app spends in the background
+        var output = StartTests.RunStart(NewGame + Talk + Talk + "wait 10\nscreen GameMain/UIRoot/DateMenuPanel\npause 590\nwait 1\nscreen GameMain/UIRoot/DateMenuPanel\nquit\n");
+        Assert.Matches("BuffScrollView/Content/BuffItem\\(Clone\\)/TimeText \"09:4\\d\"", output);
+        Assert.Single(Regex.Matches(output, "BuffItem\\(Clone\\)/TimeText"));
     }
 
     [Fact]
