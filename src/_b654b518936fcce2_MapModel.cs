@@ -62,10 +62,7 @@ public class MapModel : Model<MapModel, MapModelEventType>, IMap
         m_DirMapEdges.Add(TownDirType.South, new List<MapPartVo>());
         m_DirMapEdges.Add(TownDirType.West, new List<MapPartVo>());
         m_DirMapEdges.Add(TownDirType.North, new List<MapPartVo>());
-        m_MapRect.xMin = 999;
-        m_MapRect.yMin = 999;
-        m_MapRect.xMax = -999;
-        m_MapRect.yMax = -999;
+        var isFirstTile = true;
         for (var i = 0; i < partCount; i++)
         {
             var partVo = mapVo.MapParts[i];
@@ -111,6 +108,12 @@ public class MapModel : Model<MapModel, MapModelEventType>, IMap
                     node.ExtraCost = tile.ExtraCost;
                     if (tile.PartType == MapPartType.Locked)
                     {
+                        // 地图范围从第一块地块开始
+                        if (isFirstTile)
+                        {
+                            m_MapRect = new Rect(node.Position, Vector2.zero);
+                            isFirstTile = false;
+                        }
                         UpdateMapRect(node.Position,false);
                     }
                     if (tile.RuleType == TileRuleType.Water)

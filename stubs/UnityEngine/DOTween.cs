@@ -55,7 +55,7 @@ namespace DG.Tweening
                 Apply(LoopPos(m_Duration, lastLoop));
                 m_CompletedLoops = Math.Max(m_Loops, 1);
                 m_Complete = true; onUpdate?.Invoke(); onStepComplete?.Invoke(); onComplete?.Invoke();
-                if (autoKill && !m_Nested) Kill();
+                if (autoKill && !m_Nested) DoKill(false);
                 return;
             }
             int loop = (int)(m_Position / m_Duration);
@@ -65,7 +65,7 @@ namespace DG.Tweening
         }
         float LoopPos(float t, int loop) => m_LoopType == LoopType.Yoyo && loop % 2 == 1 ? m_Duration - t : t;
 
-        public void Kill(bool complete = false)
+        internal void DoKill(bool complete)
         {
             if (m_Killed) return;
             if (complete) Complete();
@@ -99,7 +99,7 @@ namespace DG.Tweening
         internal override void Startup() => m_Capture?.Invoke();
         internal override void Apply(float pos)
         {
-            if (target is UnityEngine.Object o && !o) { Kill(); return; }
+            if (target is UnityEngine.Object o && !o) { DoKill(false); return; }
             m_Set(Eased(pos));
         }
     }
@@ -183,6 +183,12 @@ namespace DG.Tweening
                 default: return 1f - (1f - t) * (1f - t); // OutQuad, DOTween's default
             }
         }
+    }
+
+    // as in DOTween, Kill is an extension method: on a null tween it does nothing
+    public static class TweenExtensions
+    {
+        public static void Kill(this Tween t, bool complete = false) { if (t != null) t.DoKill(complete); }
     }
 
     public static class TweenSettingsExtensions

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 public class BattleTests
@@ -45,6 +46,24 @@ public class BattleTests
         Assert.Contains("ResearchValueText \"250\"", output);
         Assert.DoesNotContain("ExplorePanel/TitleText", output);
         Assert.DoesNotContain("Exception", output);
+    }
+
+    // as above, but the debug panel first unlocks eight parts (the next part is level 9) and speeds the game up five times: the lone resident falls, the battle is lost
+    [Fact]
+    public void ATeamWhollyDownLosesTheBattleAndTheExploreIsAbandoned()
+    {
+        const string build = "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[{0}]\nwait 1\n" +
+            "mouse down {1}\nmouse up {1}\nwait 0.1\nmouse down {1}\nmouse up {1}\nwait 1\n";
+        const string debug = "click GameMain/UIRoot/DebugPanel/ScrollView/Content/ElmBtn(Clone)";
+        var output = StartTests.RunStart(NewGame + "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
+            string.Format(build, 1, "798 605") + string.Format(build, 2, "960 560") + "click GameMain/UIRoot/BottomMenuPanel/SystemBtn\nwait 1\n" +
+            string.Concat(Enumerable.Repeat("click GameMain/UIRoot/SettingPanel/VersionText\n", 6)) + "wait 0.5\ntype GameMain/UIRoot/DebugLoginPanel/InputField 678678gogo\nclick GameMain/UIRoot/DebugLoginPanel/LoginBtn\nwait 1\n" +
+            string.Concat(Enumerable.Repeat(debug + "[2]\n", 8)) + debug + "[5]\nclick GameMain/UIRoot/DebugPanel/CloseBtn\nwait 0.5\nclick GameMain/UIRoot/SettingPanel/CloseBtn\nwait 0.5\n" +
+            "mouse down 1176 479\nmouse up 1176 479\nwait 1\nclick GameMain/UIRoot/ExplorePanel/ScrollView/Content/ActorInfo(Clone)\nwait 0.5\nclick GameMain/UIRoot/ExplorePanel/StartBtn\nwait 12\n" +
+            "mouse down 1176 479\nmouse up 1176 479\nwait 1\nscreen GameMain/UIRoot/ExplorePanel\nquit\n");
+        // the part is no longer being explored: it opens the explore panel again, with the progress the team made
+        Assert.Matches("ExplorePanel/ProgressInfoValueText \"[1-9][0-9]?%\"", output);
+        Assert.Matches("【\\S+】已经死亡。\\s+【\\S+】回收", output);
     }
 
     [Fact]

@@ -100,6 +100,25 @@ public class SystemTests
     }
 
     [Fact]
+    public void ALongDragStopsTheCameraAtTheMapsEdge()
+    {
+        const string drag = "mouse down 960 540\nmouse move 1900 1000\nmouse up 1900 1000\nwait 0.2\nscreen MapRoot/GameCamera\n";
+        var at = Regex.Matches(StartTests.RunStart(NewGame + drag + drag + "quit\n"), "MapRoot/GameCamera at (.*) size");
+        Assert.Equal(2, at.Count);
+        Assert.Equal(at[0].Groups[1].Value, at[1].Groups[1].Value);
+    }
+
+    [Fact]
+    public void SixClicksOnTheVersionTextOpenTheDebugLoginAndItsPasswordTheDebugPanel()
+    {
+        var click = "click " + Root + "SettingPanel/VersionText\n";
+        var output = StartTests.RunStart("wait 3\nclick " + Root + "LoginPanel/SettingBtn\nwait 1\n" + string.Concat(Enumerable.Repeat(click, 5)) + "screen\n" + click + "wait 0.5\nscreen\n"
+            + "type " + Root + "DebugLoginPanel/InputField 678678gogo\nclick " + Root + "DebugLoginPanel/LoginBtn\nwait 1\nscreen\nquit\n");
+        Assert.Single(Regex.Matches(output, Root + "DebugLoginPanel\n"));
+        Assert.Contains("ElmBtnText \"解锁地块\"", output);
+    }
+
+    [Fact]
     public void TheScrollWheelZoomsTheCameraWithinItsLimits()
     {
         var output = StartTests.RunStart(NewGame + "scroll 1\nwait 1\nscreen MapRoot/GameCamera\nscroll 2\nwait 1\nscreen MapRoot/GameCamera\nscroll -5\nwait 1\nscreen MapRoot/GameCamera\nquit\n");

@@ -37,11 +37,18 @@ public class TownTests
         Assert.Single(Regex.Matches(output, "BuffItem\\(Clone\\)/TimeText"));
     }
 
+    // the build tool keeps the bottom bar's cost line; the push panel stands again once the Home is built, and the story left unplayed still gives its buff
     [Fact]
-    public void PushRewardPanelListsTheValidPushAndAsksForAnAd()
+    public void PushRewardPanelStandsAfterBuildingListsTheValidPushAndAsksForAnAd()
     {
-        var output = StartTests.RunStart(NewGame + Talk + Talk + "screen GameMain/UIRoot/PushRewardPanel\nclick GameMain/UIRoot/PushRewardPanel/OnceScrollView/Content/OncePush(Clone)/PushItem\nwait 1\nquit\n");
+        var output = StartTests.RunStart(NewGame + "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" +
+            "screen GameMain/UIRoot/BottomMenuPanel\nmouse down 798 605\nmouse up 798 605\nwait 0.1\nmouse down 798 605\nmouse up 798 605\nwait 1\n" + Talk + Talk +
+            "screen GameMain/UIRoot/DateMenuPanel\nscreen GameMain/UIRoot/PushRewardPanel\nclick GameMain/UIRoot/PushRewardPanel/OnceScrollView/Content/OncePush(Clone)/PushItem\nwait 1\nquit\n");
+        Assert.Contains("BottomMenuPanel/BuildPreviewInfo/CostText \"200\"", output);
+        Assert.DoesNotContain("BottomMenuPanel/MenuBtns", output);
+        Assert.Contains("BuffScrollView/Content/BuffItem(Clone)/TimeText", output);
         Assert.Contains("PushRewardPanel/OnceScrollView/Content/OncePush(Clone)/PushItem", output);
+        Assert.DoesNotContain("Exception", output);
         Assert.DoesNotContain("MultiScrollView/Content/MultiPush", output);
         Assert.Contains("广告没有填充", output);
     }

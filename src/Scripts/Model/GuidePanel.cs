@@ -15,7 +15,6 @@ public class GuidePanel : Panel
     private Text m_TipText;
     private HUDFollower m_Arrow;
 
-    private Task.GuideConfigLO m_TalkGuideLo;
     private Task.StoryTalksLO m_TalkLo;
 
     public override void Init(Type uiType)
@@ -40,11 +39,9 @@ public class GuidePanel : Panel
     {
         Task.GuideConfigLO lo = Model<GuideModel, GuideModelEventType>.Instance.CurLo;
 
-        // 当前步骤的剧情未播完：继续播放
-        if (m_TalkLo == null || m_TalkGuideLo != lo)
+        // 剧情未播完时引导步骤变了也继续播放；播完后才看当前步骤的剧情
+        if (m_TalkLo == null)
         {
-            m_TalkLo = null;
-            m_TalkGuideLo = lo;
             if (lo != null && lo.Story > 0 && !Model<GuideModel, GuideModelEventType>.Instance.IsStoryFinished(lo.Story))
                 ShowTalk(Task.StoryTalksLO.Get(lo.Story));
         }
@@ -111,7 +108,6 @@ public class GuidePanel : Panel
     {
         base.Close(isDestroy);
         m_TalkLo = null;
-        m_TalkGuideLo = null;
         m_Arrow.Target = null;
     }
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 public class GameLogicManager : Singleton<GameLogicManager>
 {
     // 游戏中常驻的菜单
-    private static readonly System.Type[] MenuPanels = { typeof(BottomMenuPanel), typeof(DateMenuPanel), typeof(TaskMenuPanel) };
+    private static readonly System.Type[] MenuPanels = { typeof(BottomMenuPanel), typeof(DateMenuPanel), typeof(TaskMenuPanel), typeof(PushRewardPanel) };
 
     /// <summary>
     /// 新游戏
@@ -93,6 +93,12 @@ public class GameLogicManager : Singleton<GameLogicManager>
         Singleton<UIManager>.Instance.CloseAll(LayerType.PopPanel);
         for (int i = 0; i < MenuPanels.Length; i++)
         {
+            // 底部菜单留下建造花费信息，只收起操作按钮
+            if (MenuPanels[i] == typeof(BottomMenuPanel))
+            {
+                Singleton<UIManager>.Instance.GetPanel<BottomMenuPanel>()?.HideOperate();
+                continue;
+            }
             Singleton<UIManager>.Instance.HideUI(MenuPanels[i]);
         }
     }
@@ -113,6 +119,7 @@ public class GameLogicManager : Singleton<GameLogicManager>
                 Singleton<UIManager>.Instance.Open(MenuPanels[i], LayerType.Menu);
             }
         }
+        Singleton<UIManager>.Instance.GetPanel<BottomMenuPanel>()?.ShowOperate();
     }
 
     /// <summary>

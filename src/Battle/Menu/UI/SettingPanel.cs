@@ -237,6 +237,28 @@ public class SettingPanel : Panel
 
     private void DebugClickBtnHandler(PointerEventData eData)
     {
+        if (m_DebugTimerId<=0)
+        {
+            m_DebugClickCount = 1;
+            m_DebugTimerId = Singleton<TimerHeap>.Instance.CallLaterForce(2, DebugTimerComplete);
+        }
+        else
+        {
+            m_DebugClickCount += 1;
+        }
+
+        if (m_DebugClickCount >= DebugClickMax)
+        {
+            ClearDebugTimer();
+            m_DebugClickCount = 0;
+            Singleton<UIManager>.Instance.Open(typeof(DebugLoginPanel), LayerType.PopPanel);
+        }
+    }
+
+    private void DebugTimerComplete()
+    {
+        m_DebugTimerId = 0;
+        m_DebugClickCount = 0;
     }
 
 

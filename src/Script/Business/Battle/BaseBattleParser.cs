@@ -101,6 +101,8 @@ public abstract class BaseBattleParser : EventListener<BattleEventType>, IBattle
 
             if (m_Config.InBattleFighters.Count <= 0)
                 UpdateManager.Instance.RemoveHandler(this);
+            if (isDead)
+                SetFriendDead(id);
         }
     }
 
@@ -283,7 +285,17 @@ public abstract class BaseBattleParser : EventListener<BattleEventType>, IBattle
 
     public float Progress => (float)m_Config.Killed / m_Config.MaxEnemy;
 
-    public virtual void SetFriendDead(long id) { }
+    public virtual void SetFriendDead(long id)
+    {
+        // 队伍全部倒下，战斗失败
+        for (int i = m_Config.Fighters.Count, j = 0; j < i; j++)
+        {
+            IUnit actor = MapManager.Instance.GetUnit(m_Config.Fighters[j]);
+            if (actor != null && !actor.IsDead)
+                return;
+        }
+        BattleFail();
+    }
 
     public virtual int RemainEventAmount => m_Config.Events.Count;
 
