@@ -121,7 +121,7 @@ public class WildEnemyModel : Model<WildEnemyModel, WildEnemyModelEvent>
     /// <summary>生成野怪。</summary>
     public void SpawnWildEnemy(int passDay)
     {
-        passDay = Mathf.Min(passDay, Map.WildEnemyRuleLO.Dictionary.Count);
+        passDay = Mathf.Min(passDay, Map.WildEnemyRuleLO.Dictionary.Count - 1);
         Map.WildEnemyRuleLO lo = Map.WildEnemyRuleLO.Get(passDay);
         for (int i = 0; i < lo.WaveAmount; i++)
         {
