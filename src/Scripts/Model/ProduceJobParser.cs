@@ -103,9 +103,7 @@ public class ProduceJobParser : IJobParser
             }
             if (lo.ProduceItem > 0)
             {
-                ItemVoData item = new ItemVoData();
-                item.Vo = new ItemVo { Id = lo.ProduceItem, Amount = 1 };
-                m_Proxy.AddItemToStore(item);
+                m_Proxy.AddItemToStore(Model<ItemModel, BaseModelEvent>.Instance.GetNewItemVoDate(lo.ProduceItem, 1));
             }
             if (lo.Rewards != null && lo.Rewards.Count > 0)
             {
