@@ -15,11 +15,27 @@ public class ResidentsTests
         "click GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\nmouse down 960 750\nmouse up 960 750\nwait 0.1\nmouse down 960 750\nmouse up 960 750\nwait 1\n";
     const string TapFarm = "mouse down 959 691\nmouse up 959 691\nwait 1\n";
     const string SeeResident = "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 1\nclick GameMain/UIRoot/ResidentPanel/SurvivalInfo/ScrollView/Content/ActorInfo(Clone)/SeeSign\nwait 1\n";
-    // the town with a Smithy at (16,16) too, two game days later
+    // the town with a Smithy at (16,16) too, its resident followed for two game days (what he does every 4 s), then his panel
     static readonly Lazy<string> TwoDays = new Lazy<string>(() => StartTests.RunStart(NewGame + Accept + Town +
         "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ToggleBtns/ToggleItem(Clone)[1]\nwait 0.5\n" +
         "click GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[2]\nwait 1\nmouse down 1068 810\nmouse up 1068 810\nwait 0.1\nmouse down 1068 810\nmouse up 1068 810\nwait 1\n" +
-        "wait 480\n" + SeeResident + "screen GameMain/UIRoot/ActorPanel\nquit\n"));
+        SeeResident + string.Concat(System.Linq.Enumerable.Repeat("wait 4\nscreen GameMain/UIRoot/ActorPanel/BehaviorDesc\n", 120)) + "screen GameMain/UIRoot/ActorPanel\nquit\n"));
+
+    // one resident and no home, followed from the start: the cave's first spawn comes near before the night's raid; on the second day his energy is low
+    static readonly Lazy<string> AloneTwoDays = new Lazy<string>(() => StartTests.RunStart(NewGame +
+        "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
+        "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 1\nclick GameMain/UIRoot/ResidentPanel/SurvivalInfo/ScrollView/Content/ActorInfo(Clone)/SeeSign\nwait 102\n" +
+        "screen GameMain/UIRoot/ActorPanel/BehaviorDesc\nwait 321\nclick GameMain/UIRoot/ActorPanel/CloseBtn\nclick GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 0.5\n" +
+        "screen GameMain/UIRoot/ResidentPanel/SurvivalInfo\nquit\n"));
+    // the weak 王强 and 冯静, a Home each: 王强 falls in the first night's fight, 冯静 carries him home
+    const string Fall = "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)[2]/AcceptBtn\nwait 1\n" +
+        "click GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)[0]/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
+        "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" +
+        "mouse down 798 605\nmouse up 798 605\nwait 0.1\nmouse down 798 605\nmouse up 798 605\nwait 11\n" +
+        "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" +
+        "mouse down 960 750\nmouse up 960 750\nwait 0.1\nmouse down 960 750\nmouse up 960 750\nwait 1\n";
+    const string SeeFirstResident = "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 0.1\nclick GameMain/UIRoot/ResidentPanel/SurvivalInfo/ScrollView/Content/ActorInfo(Clone)[0]/SeeSign\nwait 0.1\n" +
+        "screen GameMain/UIRoot/ActorPanel/BehaviorDesc\nclick GameMain/UIRoot/ActorPanel/CloseBtn\n";
 
     [Fact]
     public void AcceptingAnImmigrantAtTheRecruitBuildingAddsAResidentForGold()
@@ -86,5 +102,34 @@ public class ResidentsTests
         var output = TwoDays.Value;
         Assert.Contains("攻击【招募中心1】", output);
         Assert.Contains("ActorPanel/BehaviorDesc \"修理建筑\"", output);
+    }
+
+    [Fact]
+    public void AResidentWalksToAnEnemyInViewAndStrikesFirst()
+    {
+        var output = AloneTwoDays.Value;
+        Assert.Contains("ActorPanel/BehaviorDesc \"保卫城镇\"", output);
+        // the first blow between him and an enemy is his
+        Assert.StartsWith("【李明", Regex.Match(output, "【李明\\d+】攻击|攻击【李明\\d+】").Value);
+        Assert.Matches("【李明\\d+】攻击【哥布林\\d+】", output);
+    }
+
+    [Fact]
+    public void AResidentsMoodFallsAsHisEnergyRunsLow()
+    {
+        var output = AloneTwoDays.Value;
+        Assert.True(int.Parse(Regex.Match(output, "EnergyText \"(\\d+)\"").Groups[1].Value) < 30, output);
+        Assert.Contains("HappinessText \"40\"", output);
+    }
+
+    [Fact]
+    public void AFallenResidentCarriedHomeRecoversThere()
+    {
+        // at 245 s he lies at home (without rest there he would lie on); 20 s later he is up
+        var output = StartTests.RunStart(NewGame + Fall + "wait 245\n" + SeeFirstResident + "wait 20\n" + SeeFirstResident + "quit\n");
+        Assert.Contains("【王强】已经死亡。", output);
+        var states = Regex.Matches(output, "ActorPanel/BehaviorDesc \"(.*)\"");
+        Assert.Equal("倒下", states[0].Groups[1].Value);
+        Assert.NotEqual("倒下", states[1].Groups[1].Value);
     }
 }
