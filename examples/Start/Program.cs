@@ -88,24 +88,19 @@ public static class StartProgram
                 Print(words.Length > 1 ? Find(words[1]) : Singleton<UIManager>.Instance.UIRoot.gameObject, output);
                 break;
             case "click":
+            case "press":
+            case "release":
                 var target = Find(words[1]);
                 if (target == null)
                 {
                     output.WriteLine("no node " + words[1]);
                     break;
                 }
-                EventSystem.Click(target);
-                PlayerLoopRunner.Step();
-                break;
-            case "press":
-            case "release":
-                target = Find(words[1]);
-                if (target == null)
+                if (words[0] == "click")
                 {
-                    output.WriteLine("no node " + words[1]);
-                    break;
+                    EventSystem.Click(target);
                 }
-                if (words[0] == "press")
+                else if (words[0] == "press")
                 {
                     EventSystem.Press(target);
                 }

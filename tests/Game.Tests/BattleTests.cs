@@ -4,6 +4,9 @@ using Xunit;
 public class BattleTests
 {
     const string NewGame = "wait 3\nclick GameMain/UIRoot/LoginPanel/NewGameBtn\nwait 1\nclick GameMain/UIRoot/GameStartPanel/StartBtn\nwait 5\n";
+    // build item {0} of the menu on the tile at screen point {1}: select, tap a tile, tap it again
+    const string Build = "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[{0}]\nwait 1\n" +
+        "mouse down {1}\nmouse up {1}\nwait 0.1\nmouse down {1}\nmouse up {1}\nwait 1\n";
 
     [Fact]
     public void TappingALockedMapPartOpensTheExplorePanel()
@@ -36,10 +39,8 @@ public class BattleTests
     [Fact]
     public void ExploringALockedPartWinsTheBattleWritesTheRewardsAndUnlocksIt()
     {
-        const string build = "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[{0}]\nwait 1\n" +
-            "mouse down {1}\nmouse up {1}\nwait 0.1\nmouse down {1}\nmouse up {1}\nwait 1\n";
         var output = StartTests.RunStart(NewGame + "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
-            string.Format(build, 1, "798 605") + string.Format(build, 2, "960 560") + "mouse down 1176 479\nmouse up 1176 479\nwait 1\n" +
+            string.Format(Build, 1, "798 605") + string.Format(Build, 2, "960 560") + "mouse down 1176 479\nmouse up 1176 479\nwait 1\n" +
             "click GameMain/UIRoot/ExplorePanel/ScrollView/Content/ActorInfo(Clone)\nwait 0.5\nclick GameMain/UIRoot/ExplorePanel/StartBtn\nwait 90\nscreen GameMain/UIRoot/BattleResultPanel\n" +
             "click GameMain/UIRoot/BattleResultPanel/CloseBtn\nwait 1\nmouse down 1176 479\nmouse up 1176 479\nwait 1\nscreen\nquit\n");
         Assert.Contains("BattleResultPanel/ResearchValueText \"研究点+20", output);
@@ -52,11 +53,9 @@ public class BattleTests
     [Fact]
     public void ATeamWhollyDownLosesTheBattleAndTheExploreIsAbandoned()
     {
-        const string build = "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[{0}]\nwait 1\n" +
-            "mouse down {1}\nmouse up {1}\nwait 0.1\nmouse down {1}\nmouse up {1}\nwait 1\n";
         const string debug = "click GameMain/UIRoot/DebugPanel/ScrollView/Content/ElmBtn(Clone)";
         var output = StartTests.RunStart(NewGame + "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
-            string.Format(build, 1, "798 605") + string.Format(build, 2, "960 560") + "click GameMain/UIRoot/BottomMenuPanel/SystemBtn\nwait 1\n" +
+            string.Format(Build, 1, "798 605") + string.Format(Build, 2, "960 560") + "click GameMain/UIRoot/BottomMenuPanel/SystemBtn\nwait 1\n" +
             string.Concat(Enumerable.Repeat("click GameMain/UIRoot/SettingPanel/VersionText\n", 6)) + "wait 0.5\ntype GameMain/UIRoot/DebugLoginPanel/InputField 678678gogo\nclick GameMain/UIRoot/DebugLoginPanel/LoginBtn\nwait 1\n" +
             string.Concat(Enumerable.Repeat(debug + "[2]\n", 8)) + debug + "[5]\nclick GameMain/UIRoot/DebugPanel/CloseBtn\nwait 0.5\nclick GameMain/UIRoot/SettingPanel/CloseBtn\nwait 0.5\n" +
             "mouse down 1176 479\nmouse up 1176 479\nwait 1\nclick GameMain/UIRoot/ExplorePanel/ScrollView/Content/ActorInfo(Clone)\nwait 0.5\nclick GameMain/UIRoot/ExplorePanel/StartBtn\nwait 12\n" +
