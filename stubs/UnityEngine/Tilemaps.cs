@@ -25,8 +25,9 @@ namespace UnityEngine
             if (cellLayout == CellLayout.Isometric || cellLayout == CellLayout.IsometricZAsY)
             {
                 float y = p.y - (cellLayout == CellLayout.IsometricZAsY ? z * cellSize.z : 0f);
+                // a point on a cell's corner belongs to that cell: a small margin takes up the float error
                 float a = p.x / cellSize.x, b = y / cellSize.y;
-                return new Vector3Int(Mathf.FloorToInt(b + a), Mathf.FloorToInt(b - a), z);
+                return new Vector3Int(Mathf.FloorToInt(b + a + 1e-4f), Mathf.FloorToInt(b - a + 1e-4f), z);
             }
             return new Vector3Int(Mathf.FloorToInt(p.x / (cellSize.x + cellGap.x)), Mathf.FloorToInt(p.y / (cellSize.y + cellGap.y)), z);
         }

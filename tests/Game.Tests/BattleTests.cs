@@ -44,7 +44,7 @@ public class BattleTests
             "click GameMain/UIRoot/ExplorePanel/ScrollView/Content/ActorInfo(Clone)\nwait 0.5\nclick GameMain/UIRoot/ExplorePanel/StartBtn\nwait 90\nscreen GameMain/UIRoot/BattleResultPanel\n" +
             "click GameMain/UIRoot/BattleResultPanel/CloseBtn\nwait 1\nmouse down 1176 479\nmouse up 1176 479\nwait 1\nscreen\nquit\n");
         Assert.Contains("BattleResultPanel/ResearchValueText \"研究点+20", output);
-        Assert.Contains("ResearchValueText \"250\"", output);
+        Assert.Contains("ResearchValueText \"240\"", output);
         Assert.DoesNotContain("ExplorePanel/TitleText", output);
         Assert.DoesNotContain("Exception", output);
     }
@@ -55,8 +55,7 @@ public class BattleTests
     {
         const string debug = "click GameMain/UIRoot/DebugPanel/ScrollView/Content/ElmBtn(Clone)";
         var output = StartTests.RunStart(NewGame + "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
-            string.Format(Build, 1, "798 605") + string.Format(Build, 2, "960 560") + "click GameMain/UIRoot/BottomMenuPanel/SystemBtn\nwait 1\n" +
-            string.Concat(Enumerable.Repeat("click GameMain/UIRoot/SettingPanel/VersionText\n", 6)) + "wait 0.5\ntype GameMain/UIRoot/DebugLoginPanel/InputField 678678gogo\nclick GameMain/UIRoot/DebugLoginPanel/LoginBtn\nwait 1\n" +
+            string.Format(Build, 1, "798 605") + string.Format(Build, 2, "960 560") + StartTests.DebugPanel +
             string.Concat(Enumerable.Repeat(debug + "[2]\n", 8)) + debug + "[5]\nclick GameMain/UIRoot/DebugPanel/CloseBtn\nwait 0.5\nclick GameMain/UIRoot/SettingPanel/CloseBtn\nwait 0.5\n" +
             "mouse down 1176 479\nmouse up 1176 479\nwait 1\nclick GameMain/UIRoot/ExplorePanel/ScrollView/Content/ActorInfo(Clone)\nwait 0.5\nclick GameMain/UIRoot/ExplorePanel/StartBtn\nwait 12\n" +
             "mouse down 1176 479\nmouse up 1176 479\nwait 1\nscreen GameMain/UIRoot/ExplorePanel\nquit\n");

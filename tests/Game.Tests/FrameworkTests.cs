@@ -71,6 +71,21 @@ public class FrameworkTests
         Assert.Equal(1, fired);
     }
 
+    // with no road beside him, a stroll keeps to the opened ground (Buildable) and never steps onto locked ground, walkable as it is
+    [Fact]
+    public void AStrollWithNoRoadBesideKeepsToTheOpenedGround()
+    {
+        var nodes = new ANode[9];
+        for (int i = 0; i < nodes.Length; i++)
+        {
+            nodes[i] = new ANode { IsoPosition = new Vector2Int(i % 3, i / 3), ExtraCost = 1, Type = AStarNodeState.Walkable };
+        }
+        nodes[4].Type = nodes[5].Type = nodes[8].Type = AStarNodeState.Buildable;
+        var aStar = new AStar();
+        aStar.InitAStar(nodes, new Vector2Int(3, 3), Vector2Int.zero);
+        Assert.Equal(new[] { nodes[4], nodes[5], nodes[8] }, aStar.FindStrollPath(new Vector2Int(1, 1), 5));
+    }
+
     [Fact]
     public void DispatchedEventReachesListenersUntilRemoved()
     {

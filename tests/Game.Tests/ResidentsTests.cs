@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -9,31 +11,34 @@ public class ResidentsTests
     const string Accept = "mouse down 960 540\nmouse up 960 540\nwait 1\nscreen GameMain/UIRoot/ImmigrantPanel\n" +
         "click GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n";
     // a Home at (12,16) (the resident moves in) and a Farm at (14,16) beside the road: select, tap a tile, tap it again
-    const string Town = "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" +
-        "mouse down 744 575\nmouse up 744 575\nwait 0.1\nmouse down 744 575\nmouse up 744 575\nwait 1\n" +
+    const string Home = "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" +
+        "mouse down 744 575\nmouse up 744 575\nwait 0.1\nmouse down 744 575\nmouse up 744 575\nwait 1\n";
+    const string Town = Home +
         "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ToggleBtns/ToggleItem(Clone)[1]\nwait 0.5\n" +
         "click GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\nmouse down 960 750\nmouse up 960 750\nwait 0.1\nmouse down 960 750\nmouse up 960 750\nwait 1\n";
     const string TapFarm = "mouse down 959 691\nmouse up 959 691\nwait 1\n";
     const string SeeResident = "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 1\nclick GameMain/UIRoot/ResidentPanel/SurvivalInfo/ScrollView/Content/ActorInfo(Clone)/SeeSign\nwait 1\n";
-    // the town with a Smithy at (16,16) too, its resident followed for two game days (what he does every 4 s), then his panel
+    // the town with a Smithy at (16,16) too, its resident followed through the second night's raid (what he does every 4 s), then his panel opened again
     static readonly Lazy<string> TwoDays = new Lazy<string>(() => StartTests.RunStart(NewGame + Accept + Town +
         "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ToggleBtns/ToggleItem(Clone)[1]\nwait 0.5\n" +
         "click GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[2]\nwait 1\nmouse down 1068 810\nmouse up 1068 810\nwait 0.1\nmouse down 1068 810\nmouse up 1068 810\nwait 1\n" +
-        SeeResident + string.Concat(System.Linq.Enumerable.Repeat("wait 4\nscreen GameMain/UIRoot/ActorPanel/BehaviorDesc\n", 120)) + "screen GameMain/UIRoot/ActorPanel\nquit\n"));
+        SeeResident + string.Concat(System.Linq.Enumerable.Repeat("wait 4\nscreen GameMain/UIRoot/ActorPanel/BehaviorDesc\n", 125)) + "click GameMain/UIRoot/ActorPanel/CloseBtn\n" + SeeResident +
+        "screen GameMain/UIRoot/ActorPanel\nquit\n"));
 
     // one resident and no home, followed from the start: the cave's first spawn comes near before the night's raid; on the second day his energy is low
     static readonly Lazy<string> AloneTwoDays = new Lazy<string>(() => StartTests.RunStart(NewGame +
         "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
-        "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 1\nclick GameMain/UIRoot/ResidentPanel/SurvivalInfo/ScrollView/Content/ActorInfo(Clone)/SeeSign\nwait 102\n" +
-        "screen GameMain/UIRoot/ActorPanel/BehaviorDesc\nwait 321\nclick GameMain/UIRoot/ActorPanel/CloseBtn\nclick GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 0.5\n" +
+        "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 1\nclick GameMain/UIRoot/ResidentPanel/SurvivalInfo/ScrollView/Content/ActorInfo(Clone)/SeeSign\nwait 108\n" +
+        "screen GameMain/UIRoot/ActorPanel/BehaviorDesc\nwait 315\nclick GameMain/UIRoot/ActorPanel/CloseBtn\nclick GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 0.5\n" +
         "screen GameMain/UIRoot/ResidentPanel/SurvivalInfo\nquit\n"));
-    // the weak 王强 and 冯静, a Home each: 王强 falls in the first night's fight, 冯静 carries him home
+    // the weak 王强 and 冯静, a Home each, and two more parts unlocked from the debug panel: 王强 falls in the first night's fight, 冯静 carries him home
     const string Fall = "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)[2]/AcceptBtn\nwait 1\n" +
         "click GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)[0]/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
         "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" +
         "mouse down 798 605\nmouse up 798 605\nwait 0.1\nmouse down 798 605\nmouse up 798 605\nwait 11\n" +
         "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" +
         "mouse down 960 750\nmouse up 960 750\nwait 0.1\nmouse down 960 750\nmouse up 960 750\nwait 1\n";
+    const string UnlockPart = "click GameMain/UIRoot/DebugPanel/ScrollView/Content/ElmBtn(Clone)[2]\n";
     const string SeeFirstResident = "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 0.1\nclick GameMain/UIRoot/ResidentPanel/SurvivalInfo/ScrollView/Content/ActorInfo(Clone)[0]/SeeSign\nwait 0.1\n" +
         "screen GameMain/UIRoot/ActorPanel/BehaviorDesc\nclick GameMain/UIRoot/ActorPanel/CloseBtn\n";
 
@@ -86,7 +91,7 @@ public class ResidentsTests
     public void AFarmWorkerMakesTheRecipeSetByTheProduceButtonIntoTheStore()
     {
         var output = StartTests.RunStart(NewGame + Accept + Town + TapFarm + "click GameMain/UIRoot/BuildInfoPanel/ScrollView/Content/ProduceItem(Clone)[1]/ProduceBtn\nwait 0.5\n" +
-            "click GameMain/UIRoot/BuildInfoPanel/CloseBtn\nwait 30\n" + TapFarm + "screen GameMain/UIRoot/BuildInfoPanel/ScrollView/Content\nquit\n");
+            "click GameMain/UIRoot/BuildInfoPanel/CloseBtn\nwait 26\n" + TapFarm + "screen GameMain/UIRoot/BuildInfoPanel/ScrollView/Content\nquit\n");
         Assert.Contains("ProduceItem(Clone)[1]/ProduceNameText \"蔬菜\"", output);
         Assert.Contains("ProduceItem(Clone)[0]/CapacityValueText \"0/10\"", output);
         Assert.Matches("ProduceItem\\(Clone\\)\\[1\\]/CapacityValueText \"[1-9]/10\"", output);
@@ -104,9 +109,10 @@ public class ResidentsTests
     }
 
     [Fact]
-    public void AResidentBuysABetterWeaponMadeAtTheSmithy()
+    public void AResidentBuysABetterWeaponMadeAtTheSmithyThatWearsInFights()
     {
         Assert.Contains("ActorPanel/WeaponItem/NameText \"木剑\"", TwoDays.Value);
+        Assert.True(int.Parse(Regex.Match(TwoDays.Value, "ActorPanel/WeaponItem/DurabilityText \"(\\d+)/100\"").Groups[1].Value) < 100, TwoDays.Value);
     }
 
     [Fact]
@@ -135,11 +141,39 @@ public class ResidentsTests
         Assert.Contains("HappinessText \"40\"", output);
     }
 
+    // a saved game whose tired, homeless resident stands on the corner of the edge tile (15,0): once a Home is built, he walks home from there to rest
+    [Fact]
+    public void AResidentOnAnEdgeTileFindsHisWayHome()
+    {
+        var dir = Directory.CreateTempSubdirectory("game").FullName;
+        StartTests.RunStart(NewGame + "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nquit\n", dir);
+        var path = Path.Combine(dir, "PlayerPrefs.json");
+        var prefs = JsonNode.Parse(File.ReadAllText(path));
+        var save = JsonNode.Parse((string)prefs["DDHGame_0"]);
+        var riskers = JsonNode.Parse((string)save["RiskerModel"]);
+        var resident = riskers["Store"][riskers["ResidentList"]["$values"][0].ToString()];
+        resident["Position"]["x"] = 7.5f;
+        resident["Position"]["y"] = 15 * 0.28f;
+        resident["Position"]["z"] = 15 * 0.28f;
+        resident["ProVo"]["Energy"] = 10;
+        resident["IdeaType"] = 1;
+        save["RiskerModel"] = riskers.ToJsonString();
+        prefs["DDHGame_0"] = save.ToJsonString();
+        File.WriteAllText(path, prefs.ToJsonString());
+        var output = StartTests.RunStart("wait 3\nclick GameMain/UIRoot/LoginPanel/LoadGameBtn\nwait 1\nclick GameMain/UIRoot/UserFilePanel/ScrollView/Content/FileItem(Clone)/LoadBtn\nwait 5\n" +
+            "screen MapRoot/ActorTransform\n" + Home + "wait 15\n" + SeeResident + "screen GameMain/UIRoot/ActorPanel/BehaviorDesc\nscreen MapRoot/ActorTransform\nquit\n", dir);
+        var places = Regex.Matches(output, @"ActorTransform/[^/\n]+ at \((\S+), (\S+),");
+        Assert.Equal("7.5", places[0].Groups[1].Value);
+        Assert.True(float.Parse(places[1].Groups[1].Value) < 2, output);
+        Assert.Contains("ActorPanel/BehaviorDesc \"回家休息\"", output);
+    }
+
     [Fact]
     public void AFallenResidentCarriedHomeRecoversThere()
     {
-        // at 245 s he lies at home (without rest there he would lie on); 20 s later he is up
-        var output = StartTests.RunStart(NewGame + Fall + "wait 245\n" + SeeFirstResident + "wait 20\n" + SeeFirstResident + "quit\n");
+        // at 265 s he lies by the raid's road, with 冯静 beside him to carry him home (without rest there he would lie on); 20 s later he is up
+        var output = StartTests.RunStart(NewGame + Fall + StartTests.DebugPanel + UnlockPart + UnlockPart + "click GameMain/UIRoot/DebugPanel/CloseBtn\nwait 0.5\n" +
+            "click GameMain/UIRoot/SettingPanel/CloseBtn\nwait 0.5\nwait 265\n" + SeeFirstResident + "wait 20\n" + SeeFirstResident + "quit\n");
         Assert.Contains("【王强】已经死亡。", output);
         var states = Regex.Matches(output, "ActorPanel/BehaviorDesc \"(.*)\"");
         Assert.Equal("倒下", states[0].Groups[1].Value);

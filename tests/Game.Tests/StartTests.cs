@@ -5,6 +5,11 @@ using Xunit;
 
 public class StartTests
 {
+    const string VersionClick = "click GameMain/UIRoot/SettingPanel/VersionText\n";
+    // from the game: six clicks on the setting panel's version text open the debug login, its password the debug panel
+    public const string DebugPanel = "click GameMain/UIRoot/BottomMenuPanel/SystemBtn\nwait 1\n" + VersionClick + VersionClick + VersionClick + VersionClick + VersionClick + VersionClick +
+        "wait 0.5\ntype GameMain/UIRoot/DebugLoginPanel/InputField 678678gogo\nclick GameMain/UIRoot/DebugLoginPanel/LoginBtn\nwait 1\n";
+
     // runs the start program with typed commands on fresh PlayerPrefs, as a player would, and returns what it printed
     public static string RunStart(string commands, string dataPath = null)
     {

@@ -37,20 +37,39 @@ public class TownTests
         Assert.Single(Regex.Matches(output, "BuffItem\\(Clone\\)/TimeText"));
     }
 
-    // the build tool keeps the bottom bar's cost line; the push panel stands again once the Home is built, and the story left unplayed still gives its buff
+    // the build tool keeps the bottom bar's cost line; the push panel stands again once the Home is built, and the story left unplayed still gives its buff;
+    // the once push plays its video through the game's own reward service: its buff (the story's, 10 min) gets 10 min more and the push leaves
     [Fact]
-    public void PushRewardPanelStandsAfterBuildingListsTheValidPushAndAsksForAnAd()
+    public void PushRewardPanelStandsAfterBuildingAndItsPushGivesItsBuffByVideo()
     {
         var output = StartTests.RunStart(NewGame + "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" +
             "screen GameMain/UIRoot/BottomMenuPanel\nmouse down 798 605\nmouse up 798 605\nwait 0.1\nmouse down 798 605\nmouse up 798 605\nwait 1\n" + Talk + Talk +
-            "screen GameMain/UIRoot/DateMenuPanel\nscreen GameMain/UIRoot/PushRewardPanel\nclick GameMain/UIRoot/PushRewardPanel/OnceScrollView/Content/OncePush(Clone)/PushItem\nwait 1\nquit\n");
+            "screen GameMain/UIRoot/DateMenuPanel\nscreen GameMain/UIRoot/PushRewardPanel\nclick GameMain/UIRoot/PushRewardPanel/OnceScrollView/Content/OncePush(Clone)/PushItem\nwait 1\n" +
+            "screen GameMain/UIRoot/DateMenuPanel\nscreen GameMain/UIRoot/PushRewardPanel\nquit\n");
         Assert.Contains("BottomMenuPanel/BuildPreviewInfo/CostText \"200\"", output);
         Assert.DoesNotContain("BottomMenuPanel/MenuBtns", output);
-        Assert.Contains("BuffScrollView/Content/BuffItem(Clone)/TimeText", output);
-        Assert.Contains("PushRewardPanel/OnceScrollView/Content/OncePush(Clone)/PushItem", output);
+        Assert.Matches("BuffItem\\(Clone\\)/TimeText \"09:5\\d\"", output);
+        Assert.Single(Regex.Matches(output, "OnceScrollView/Content/OncePush\\(Clone\\)/PushItem"));
+        Assert.Matches("BuffItem\\(Clone\\)/TimeText \"19:5\\d\"", output);
         Assert.DoesNotContain("Exception", output);
-        Assert.DoesNotContain("MultiScrollView/Content/MultiPush", output);
-        Assert.Contains("广告没有填充", output);
+    }
+
+    // the daily supply is a push of its own: SureBtn pays the explore level's 50 gold and the push is gone until the next day, when VideoBtn pays three times that
+    [Fact]
+    public void TheDailySupplyPaysOnceADayAndThriceByVideo()
+    {
+        const string push = "click GameMain/UIRoot/PushRewardPanel/MultiScrollView/Content/MultiPush(Clone)/PushItem\nwait 0.5\n";
+        const string gold = "press GameMain/UIRoot/BottomMenuPanel/GoldValueText\nwait 0.2\nscreen GameMain/UIRoot/TooltipPanel/Text\nrelease GameMain/UIRoot/BottomMenuPanel/GoldValueText\n";
+        var output = StartTests.RunStart(NewGame + push + "screen GameMain/UIRoot/DailySupplyPanel\nclick GameMain/UIRoot/DailySupplyPanel/SureBtn\nwait 0.5\n" + gold +
+            "screen GameMain/UIRoot/PushRewardPanel\nclick GameMain/UIRoot/DateMenuPanel/SpeedChangeBtn\nwait 120\n" + push + gold + "click GameMain/UIRoot/DailySupplyPanel/VideoBtn\nwait 0.5\n" + gold + "quit\n");
+        Assert.Contains("DailySupplyPanel/NormalGoldText \"50\"", output);
+        Assert.Contains("DailySupplyPanel/VideoGoldText \"150\"", output);
+        Assert.Contains("PushRewardPanel/MultiScrollView/Content\n", output);
+        Assert.DoesNotContain("MultiPush(Clone)/PushItem", output);
+        var golds = Regex.Matches(output, "TooltipPanel/Text \"(\\d+)\"");
+        Assert.Equal(3, golds.Count);
+        Assert.Equal("5050", golds[0].Groups[1].Value);
+        Assert.Equal(150, int.Parse(golds[2].Groups[1].Value) - int.Parse(golds[1].Groups[1].Value));
     }
 
     [Fact]

@@ -232,7 +232,7 @@ public class AStar
     }
 
     /// <summary>
-    /// 闲逛路径：从起点沿道路随机走若干步（没有道路时走可通行点），包含起点
+    /// 闲逛路径：从起点沿道路随机走若干步（没有道路时走已开放的空地），包含起点
     /// </summary>
     public List<ANode> FindStrollPath(Vector2Int start, int step)
     {
@@ -257,7 +257,7 @@ public class AStar
             {
                 for (int j = 0; j < cur.Links.Count; j++)
                 {
-                    if (!path.Contains(cur.Links[j]))
+                    if (cur.Links[j].Buildable && !path.Contains(cur.Links[j]))
                     {
                         candidates.Add(cur.Links[j]);
                     }

@@ -76,6 +76,7 @@ public class GameLogicManager : Singleton<GameLogicManager>
         Model<MapModel, MapModelEventType>.Instance.Init(mapRoot);
         Model<BattleModel, BaseModelEvent>.Instance.InitBattleStageInfo(mapRoot);
         Model<BuildModel, BuildModelEventType>.Instance.Init();
+        Singleton<MapManager>.Instance.InitMapActors();
         Model<CaveModel, CaveModelEventType>.Instance.Init();
         Model<ExploreModel, ExploreModelEventType>.Instance.Init();
         Model<VisitorModel, VisitorModelEventType>.Instance.Init();

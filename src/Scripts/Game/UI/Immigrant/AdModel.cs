@@ -8,12 +8,18 @@ public enum AdModelEventType
 /// <summary>
 /// 激励视频广告模块。
 /// 免广告（付费跳过或当前模式免费）的场景直接视为已缓存、播放即成功；
-/// 其余依赖外部广告服务，这里拿不到该服务：请求永远没有填充，所以不会有缓存，播放即失败。
+/// 其余交给激励视频服务：外部广告网络（UnityAds、AdMob）这里拿不到，AdProxyConfigLO 也没有配置，
+/// 所以由游戏自带的 DefaultPushRewardProxy 服务，它随时可播，播放即成功。
 /// </summary>
 public class AdModel : Model<AdModel, AdModelEventType>
 {
-    private bool m_IsLoading;
-    private bool m_IsCached;
+    private IPushRewardProxy m_Proxy;
+
+    public AdModel()
+    {
+        m_Proxy = new DefaultPushRewardProxy();
+        m_Proxy.Init();
+    }
 
     public override string ModelName
     {
@@ -28,55 +34,28 @@ public class AdModel : Model<AdModel, AdModelEventType>
 
     public bool HasCache(AdStageType type)
     {
-        return IsSkip(type) || m_IsCached;
+        return IsSkip(type) || !m_Proxy.IsPlaying;
     }
 
-    /// 预加载视频
+    /// 预加载视频：默认服务不用加载，随时可播
     public void PreLoadAd()
     {
-        if (m_IsCached || m_IsLoading)
-        {
-            return;
-        }
-        m_IsLoading = true;
-        // 广告服务不可用：本次请求没有填充
-        LoadCompleteHandler(false);
-    }
-
-    private void LoadCompleteHandler(bool filled)
-    {
-        m_IsLoading = false;
-        m_IsCached = filled;
-        if (filled)
+        if (!m_Proxy.IsPlaying)
         {
             DispatchEvent(AdModelEventType.Cached);
-        }
-        else
-        {
-            Singleton<LogMgr>.Instance.LogWarning("AdModel:", "广告没有填充");
         }
     }
 
     public void PlayVideo(Action<bool, object> callback, AdStageType type, object args = null)
     {
-        bool result = false;
         if (IsSkip(type))
         {
-            result = true;
+            if (callback != null)
+            {
+                callback(true, args);
+            }
+            return;
         }
-        else if (m_IsCached)
-        {
-            // 缓存的视频播放一次即用掉
-            m_IsCached = false;
-            result = true;
-        }
-        else
-        {
-            PreLoadAd();
-        }
-        if (callback != null)
-        {
-            callback(result, args);
-        }
+        m_Proxy.PlayVideo(callback, type.ToString(), args);
     }
 }
