@@ -53,10 +53,9 @@ public class BattleTests
     [Fact]
     public void ATeamWhollyDownLosesTheBattleAndTheExploreIsAbandoned()
     {
-        const string debug = "click GameMain/UIRoot/DebugPanel/ScrollView/Content/ElmBtn(Clone)";
         var output = StartTests.RunStart(NewGame + "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
             string.Format(Build, 1, "798 605") + string.Format(Build, 2, "960 560") + StartTests.DebugPanel +
-            string.Concat(Enumerable.Repeat(debug + "[2]\n", 8)) + debug + "[5]\nclick GameMain/UIRoot/DebugPanel/CloseBtn\nwait 0.5\nclick GameMain/UIRoot/SettingPanel/CloseBtn\nwait 0.5\n" +
+            string.Concat(Enumerable.Repeat(StartTests.UnlockPart, 8)) + "click GameMain/UIRoot/DebugPanel/ScrollView/Content/ElmBtn(Clone)[5]\n" + StartTests.CloseDebugPanel +
             "mouse down 1176 479\nmouse up 1176 479\nwait 1\nclick GameMain/UIRoot/ExplorePanel/ScrollView/Content/ActorInfo(Clone)\nwait 0.5\nclick GameMain/UIRoot/ExplorePanel/StartBtn\nwait 12\n" +
             "mouse down 1176 479\nmouse up 1176 479\nwait 1\nscreen GameMain/UIRoot/ExplorePanel\nquit\n");
         // the part is no longer being explored: it opens the explore panel again, with the progress the team made

@@ -38,7 +38,6 @@ public class ResidentsTests
         "mouse down 798 605\nmouse up 798 605\nwait 0.1\nmouse down 798 605\nmouse up 798 605\nwait 11\n" +
         "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" +
         "mouse down 960 750\nmouse up 960 750\nwait 0.1\nmouse down 960 750\nmouse up 960 750\nwait 1\n";
-    const string UnlockPart = "click GameMain/UIRoot/DebugPanel/ScrollView/Content/ElmBtn(Clone)[2]\n";
     const string SeeFirstResident = "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 0.1\nclick GameMain/UIRoot/ResidentPanel/SurvivalInfo/ScrollView/Content/ActorInfo(Clone)[0]/SeeSign\nwait 0.1\n" +
         "screen GameMain/UIRoot/ActorPanel/BehaviorDesc\nclick GameMain/UIRoot/ActorPanel/CloseBtn\n";
 
@@ -172,8 +171,8 @@ public class ResidentsTests
     public void AFallenResidentCarriedHomeRecoversThere()
     {
         // at 265 s he lies by the raid's road, with 冯静 beside him to carry him home (without rest there he would lie on); 20 s later he is up
-        var output = StartTests.RunStart(NewGame + Fall + StartTests.DebugPanel + UnlockPart + UnlockPart + "click GameMain/UIRoot/DebugPanel/CloseBtn\nwait 0.5\n" +
-            "click GameMain/UIRoot/SettingPanel/CloseBtn\nwait 0.5\nwait 265\n" + SeeFirstResident + "wait 20\n" + SeeFirstResident + "quit\n");
+        var output = StartTests.RunStart(NewGame + Fall + StartTests.DebugPanel + StartTests.UnlockPart + StartTests.UnlockPart + StartTests.CloseDebugPanel +
+            "wait 265\n" + SeeFirstResident + "wait 20\n" + SeeFirstResident + "quit\n");
         Assert.Contains("【王强】已经死亡。", output);
         var states = Regex.Matches(output, "ActorPanel/BehaviorDesc \"(.*)\"");
         Assert.Equal("倒下", states[0].Groups[1].Value);

@@ -9,6 +9,9 @@ public class StartTests
     // from the game: six clicks on the setting panel's version text open the debug login, its password the debug panel
     public const string DebugPanel = "click GameMain/UIRoot/BottomMenuPanel/SystemBtn\nwait 1\n" + VersionClick + VersionClick + VersionClick + VersionClick + VersionClick + VersionClick +
         "wait 0.5\ntype GameMain/UIRoot/DebugLoginPanel/InputField 678678gogo\nclick GameMain/UIRoot/DebugLoginPanel/LoginBtn\nwait 1\n";
+    // the debug panel's "unlock a map part" button, and closing the debug and setting panels again
+    public const string UnlockPart = "click GameMain/UIRoot/DebugPanel/ScrollView/Content/ElmBtn(Clone)[2]\n";
+    public const string CloseDebugPanel = "click GameMain/UIRoot/DebugPanel/CloseBtn\nwait 0.5\nclick GameMain/UIRoot/SettingPanel/CloseBtn\nwait 0.5\n";
 
     // runs the start program with typed commands on fresh PlayerPrefs, as a player would, and returns what it printed
     public static string RunStart(string commands, string dataPath = null)

@@ -50,7 +50,7 @@ public class DailySupplyPushParser : BuffPushRewardParser
             return;
         }
         ExploreRuleLO ruleLo = Model<ExploreModel, ExploreModelEventType>.Instance.GetExploreRuleLo();
-        RewardList rewards = new RewardList();
+        RewardList rewards = Singleton<PoolManager>.Instance.Impl<RewardList>();
         rewards.AddReward(RewardType.Gold, ruleLo.DailySupplyGold);
         Model<UserModel, UserModelEventType>.Instance.AddOtherIncomeLog(rewards.GetAmount(RewardType.Gold, factor));
         rewards.PopRewards(factor, true);
