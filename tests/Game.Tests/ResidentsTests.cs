@@ -140,6 +140,19 @@ public class ResidentsTests
         Assert.Contains("HappinessText \"40\"", output);
     }
 
+    // a town saved with its resident idle: loaded again, he is back on the map and by name in ResidentPanel
+    [Fact]
+    public void AnIdleResidentComesBackWhenTheGameIsLoaded()
+    {
+        var dir = Directory.CreateTempSubdirectory("game").FullName;
+        StartTests.RunStart(NewGame + Accept + "wait 2\nquit\n", dir);
+        var output = StartTests.RunStart("wait 3\nclick GameMain/UIRoot/LoginPanel/LoadGameBtn\nwait 1\nclick GameMain/UIRoot/UserFilePanel/ScrollView/Content/FileItem(Clone)/LoadBtn\nwait 3\n" +
+            "screen MapRoot/ActorTransform\nclick GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 0.5\nscreen GameMain/UIRoot/ResidentPanel/SurvivalInfo\nquit\n", dir);
+        var name = Regex.Match(output, "ActorTransform/(\\w+):\\d+ at").Groups[1].Value;
+        Assert.NotEmpty(name);
+        Assert.Contains("NameText \"" + name + "\"", output);
+    }
+
     // a saved game whose tired, homeless resident stands on the corner of the edge tile (15,0): once a Home is built, he walks home from there to rest
     [Fact]
     public void AResidentOnAnEdgeTileFindsHisWayHome()

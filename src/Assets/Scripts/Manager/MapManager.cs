@@ -46,7 +46,7 @@ public class MapManager : Singleton<MapManager>
             for (int i = 0, max = residentList.Count; i < max; i++)
             {
                 RiskerVo vo = Model<RiskerModel, RiskerModelEvent>.Instance.GetRiskerVo(residentList[i]);
-                if (vo.IdeaType == IdeaStateType.Reset || vo.IdeaType == IdeaStateType.Sleep || vo.IdeaType == IdeaStateType.Stroll
+                if (vo.IdeaType == IdeaStateType.Reset || vo.IdeaType == IdeaStateType.Idle || vo.IdeaType == IdeaStateType.Sleep || vo.IdeaType == IdeaStateType.Stroll
                     || vo.IdeaType == IdeaStateType.FallDown)
                 {
                     BuildProxy build = null;
