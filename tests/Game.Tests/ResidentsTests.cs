@@ -17,6 +17,8 @@ public class ResidentsTests
         "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ToggleBtns/ToggleItem(Clone)[1]\nwait 0.5\n" +
         "click GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\nmouse down 960 750\nmouse up 960 750\nwait 0.1\nmouse down 960 750\nmouse up 960 750\nwait 1\n";
     const string TapFarm = "mouse down 959 691\nmouse up 959 691\nwait 1\n";
+    // from the login screen, the autosave's LoadBtn
+    const string LoadAutoSave = "wait 3\nclick GameMain/UIRoot/LoginPanel/LoadGameBtn\nwait 1\nclick GameMain/UIRoot/UserFilePanel/ScrollView/Content/FileItem(Clone)/LoadBtn\n";
     const string SeeResident = "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 1\nclick GameMain/UIRoot/ResidentPanel/SurvivalInfo/ScrollView/Content/ActorInfo(Clone)/SeeSign\nwait 1\n";
     // the town with a Smithy at (16,16) too, its resident followed through the second night's raid (what he does every 4 s), then his panel opened again
     static readonly Lazy<string> TwoDays = new Lazy<string>(() => StartTests.RunStart(NewGame + Accept + Town +
@@ -146,7 +148,7 @@ public class ResidentsTests
     {
         var dir = Directory.CreateTempSubdirectory("game").FullName;
         StartTests.RunStart(NewGame + Accept + "wait 2\nquit\n", dir);
-        var output = StartTests.RunStart("wait 3\nclick GameMain/UIRoot/LoginPanel/LoadGameBtn\nwait 1\nclick GameMain/UIRoot/UserFilePanel/ScrollView/Content/FileItem(Clone)/LoadBtn\nwait 3\n" +
+        var output = StartTests.RunStart(LoadAutoSave + "wait 3\n" +
             "screen MapRoot/ActorTransform\nclick GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 0.5\nscreen GameMain/UIRoot/ResidentPanel/SurvivalInfo\nquit\n", dir);
         var name = Regex.Match(output, "ActorTransform/(\\w+):\\d+ at").Groups[1].Value;
         Assert.NotEmpty(name);
@@ -158,7 +160,7 @@ public class ResidentsTests
     public void AResidentOnAnEdgeTileFindsHisWayHome()
     {
         var dir = Directory.CreateTempSubdirectory("game").FullName;
-        StartTests.RunStart(NewGame + "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nquit\n", dir);
+        StartTests.RunStart(NewGame + Accept + "quit\n", dir);
         var path = Path.Combine(dir, "PlayerPrefs.json");
         var prefs = JsonNode.Parse(File.ReadAllText(path));
         var save = JsonNode.Parse((string)prefs["DDHGame_0"]);
@@ -172,7 +174,7 @@ public class ResidentsTests
         save["RiskerModel"] = riskers.ToJsonString();
         prefs["DDHGame_0"] = save.ToJsonString();
         File.WriteAllText(path, prefs.ToJsonString());
-        var output = StartTests.RunStart("wait 3\nclick GameMain/UIRoot/LoginPanel/LoadGameBtn\nwait 1\nclick GameMain/UIRoot/UserFilePanel/ScrollView/Content/FileItem(Clone)/LoadBtn\nwait 5\n" +
+        var output = StartTests.RunStart(LoadAutoSave + "wait 5\n" +
             "screen MapRoot/ActorTransform\n" + Home + "wait 15\n" + SeeResident + "screen GameMain/UIRoot/ActorPanel/BehaviorDesc\nscreen MapRoot/ActorTransform\nquit\n", dir);
         var places = Regex.Matches(output, @"ActorTransform/[^/\n]+ at \((\S+), (\S+),");
         Assert.Equal("7.5", places[0].Groups[1].Value);
