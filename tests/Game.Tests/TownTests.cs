@@ -54,22 +54,21 @@ public class TownTests
         Assert.DoesNotContain("Exception", output);
     }
 
-    // the daily supply is a push of its own: SureBtn pays the explore level's 50 gold and the push is gone until the next day, when VideoBtn pays three times that
+    // the daily supply is a push of its own from the second day: VideoBtn pays three times the explore level's 50 gold and the push is gone until the next day
     [Fact]
     public void TheDailySupplyPaysOnceADayAndThriceByVideo()
     {
-        const string push = "click GameMain/UIRoot/PushRewardPanel/MultiScrollView/Content/MultiPush(Clone)/PushItem\nwait 0.5\n";
         const string gold = "press GameMain/UIRoot/BottomMenuPanel/GoldValueText\nwait 0.2\nscreen GameMain/UIRoot/TooltipPanel/Text\nrelease GameMain/UIRoot/BottomMenuPanel/GoldValueText\n";
-        var output = StartTests.RunStart(NewGame + push + "screen GameMain/UIRoot/DailySupplyPanel\nclick GameMain/UIRoot/DailySupplyPanel/SureBtn\nwait 0.5\n" + gold +
-            "screen GameMain/UIRoot/PushRewardPanel\nclick GameMain/UIRoot/DateMenuPanel/SpeedChangeBtn\nwait 120\n" + push + gold + "click GameMain/UIRoot/DailySupplyPanel/VideoBtn\nwait 0.5\n" + gold + "quit\n");
+        var output = StartTests.RunStart(NewGame + "screen GameMain/UIRoot/PushRewardPanel\nclick GameMain/UIRoot/DateMenuPanel/SpeedChangeBtn\nwait 120\n" +
+            "click GameMain/UIRoot/PushRewardPanel/MultiScrollView/Content/MultiPush(Clone)/PushItem\nwait 0.5\nscreen GameMain/UIRoot/DailySupplyPanel\n" + gold +
+            "click GameMain/UIRoot/DailySupplyPanel/VideoBtn\nwait 0.5\n" + gold + "screen GameMain/UIRoot/PushRewardPanel\nquit\n");
         Assert.Contains("DailySupplyPanel/NormalGoldText \"50\"", output);
         Assert.Contains("DailySupplyPanel/VideoGoldText \"150\"", output);
         Assert.Contains("PushRewardPanel/MultiScrollView/Content\n", output);
         Assert.DoesNotContain("MultiPush(Clone)/PushItem", output);
         var golds = Regex.Matches(output, "TooltipPanel/Text \"(\\d+)\"");
-        Assert.Equal(3, golds.Count);
-        Assert.Equal("5050", golds[0].Groups[1].Value);
-        Assert.Equal(150, int.Parse(golds[2].Groups[1].Value) - int.Parse(golds[1].Groups[1].Value));
+        Assert.Equal(2, golds.Count);
+        Assert.Equal(150, int.Parse(golds[1].Groups[1].Value) - int.Parse(golds[0].Groups[1].Value));
     }
 
     [Fact]

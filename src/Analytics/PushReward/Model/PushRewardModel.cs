@@ -141,7 +141,7 @@ public class PushRewardModel : Model<PushRewardModel, PushRewardModelEventType>
 
     public bool HasDailySupply()
     {
-        return LastDrawDailySupplyDay > Model<UserModel, UserModelEventType>.Instance.PassDay;
+        return LastDrawDailySupplyDay < Model<UserModel, UserModelEventType>.Instance.PassDay;
     }
     
     public override void ClearCacheData()

@@ -21,7 +21,7 @@ public class DailySupplyPushParser : BuffPushRewardParser
 
     protected override bool IsTrigger(object args = null)
     {
-        return !Model<PushRewardModel, PushRewardModelEventType>.Instance.HasDailySupply();
+        return Model<PushRewardModel, PushRewardModelEventType>.Instance.HasDailySupply();
     }
     #endregion
 
@@ -57,7 +57,7 @@ public class DailySupplyPushParser : BuffPushRewardParser
         rewards.WriteInFactor(factor);
 
         // 领取后今天不再有效，第二天再推送
-        Model<PushRewardModel, PushRewardModelEventType>.Instance.LastDrawDailySupplyDay = Model<UserModel, UserModelEventType>.Instance.PassDay + 1;
+        Model<PushRewardModel, PushRewardModelEventType>.Instance.LastDrawDailySupplyDay = Model<UserModel, UserModelEventType>.Instance.PassDay;
         TriggerHandler(null);
     }
     #endregion
