@@ -363,7 +363,7 @@ public abstract class ResidentActor : BaseActor
 
     public override float GetWorkDistance(BuildProxy proxy)
     {
-        if(Home > 0)
+        if(Home > 0 && Model<BuildModel, BuildModelEventType>.Instance.HasBuild(Home))
         {
             Vector2Int home = Model<BuildModel, BuildModelEventType>.Instance.GetBuild(Home).IsoPosition;
             Vector2Int target = proxy.IsoPosition;
