@@ -13,7 +13,11 @@ public class DefenseModel : Model<DefenseModel, DefenseModelEventType>
         if (m_ModelVo == null)
         {
             m_ModelVo = new DefenseModelVo();
-            foreach (var pair in DefenseTechConfigLO.Dictionary)
+        }
+
+        foreach (var pair in DefenseTechConfigLO.Dictionary)
+        {
+            if (!m_ModelVo.LevelStore.ContainsKey(pair.Value.id))
             {
                 m_ModelVo.LevelStore.Add(pair.Value.id, 1);
             }
