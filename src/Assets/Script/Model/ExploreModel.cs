@@ -145,7 +145,7 @@ public class ExploreModel : Model<ExploreModel, ExploreModelEventType>
 
     private ExploreVo GetNewExploreVo(MapPartVo partVo, List<long> fighters)
     {
-        var ruleLo = ExploreRuleLO.Get(MapManager.Instance.MapPartEnableAmount);
+        var ruleLo = GetExploreRuleLo();
         ExploreVo vo;
         if (m_ModelVo.DataStore.ContainsKey(partVo.Index))
         {
@@ -353,7 +353,7 @@ public class ExploreModel : Model<ExploreModel, ExploreModelEventType>
 
     public float GetCurExploreDistance()
     {
-        return ExploreRuleLO.Get(MapManager.Instance.MapPartEnableAmount).Distance;
+        return GetExploreRuleLo().Distance;
     }
 
     public bool HasAnyExploringTask()
