@@ -53,5 +53,6 @@ public class RestAtHomeBehaviourParser : TimeProgressBehaviourParser
         m_Actor.IsRescued = false;
         m_Actor.HpParser.Type = HpBarType.UnFlush;
         m_Actor.FixHp(m_Actor.ProVo.HpMax);
+        base.Complete();
     }
 }
