@@ -44,7 +44,7 @@ public class UnloadVisitorsBehaviourParser : BaseActorBehaviourParser
             if (groupVo.Visitors.Count > 0)
             {
                 int visitorAmount = groupVo.Visitors.Count;
-                m_VisitorAmount = visitorAmount;
+                m_VisitorAmount = 0;
                 for (int i = 0; i < visitorAmount; i++)
                 {
                     VisitorVo vo = groupVo.Visitors[i];
@@ -60,9 +60,15 @@ public class UnloadVisitorsBehaviourParser : BaseActorBehaviourParser
                         entryBuild.Entry(visitorActor.Id);
                         
                         //一个一个延时下车
+                        m_VisitorAmount++;
                         uint timeId = Singleton<TimerHeap>.Instance.CallLater(IntervalTime * (i + 1), DelayExitHome, visitorActor);
                         m_Timers.Add(timeId);
                     }
+                }
+
+                if (m_VisitorAmount <= 0)
+                {
+                    Complete();
                 }
             }
             else
