@@ -51,14 +51,13 @@ public class HUDFollower : MonoBehaviour
         if (m_HUDCamera == null) return;
         if (m_TargetCamera == null) return;
 
-        if (m_LastPosition == m_Target.transform.position) return;
-        m_LastPosition = m_Target.transform.position;
-
         var worldPosition = Target.transform.position + Offset;
         var screenPosition = m_TargetCamera.WorldToScreenPoint(worldPosition);
 
         var fixScreenPosition = m_HUDCamera.ScreenToWorldPoint(screenPosition);
         fixScreenPosition.z = 0f;
+        if (m_LastPosition == fixScreenPosition) return;
+        m_LastPosition = fixScreenPosition;
         transform.position = fixScreenPosition;
     }
 }
