@@ -348,7 +348,11 @@ public class UIManager : SingletonEventListener<UIEventType, UIManager>, ICamera
         if (isDestroy)
         {
             if (InstanceCacheDict.ContainsKey(uiType))
+            {
+                if (uiParser == null)
+                    uiParser = InstanceCacheDict[uiType];
                 InstanceCacheDict.Remove(uiType);
+            }
             if (PrefabDict.ContainsKey(uiType))
                 PrefabDict.Remove(uiType);
         }
