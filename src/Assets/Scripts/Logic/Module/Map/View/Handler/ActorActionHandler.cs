@@ -21,10 +21,12 @@ public class ActorActionHandler : MonoBehaviour
         m_Animator = this.transform.GetComponent<Animator>();
         foreach (var action in m_Animator.runtimeAnimatorController.animationClips)
         {
-            foreach (var ev in action.events)
+            var events = action.events;
+            foreach (var ev in events)
             {
                 ev.functionName = "TriggerPoint";               // 统一改为调用TriggerPoint
             }
+            action.events = events;
         }
         m_Animator.Rebind();
 
