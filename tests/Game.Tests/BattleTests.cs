@@ -4,8 +4,8 @@ using Xunit;
 public class BattleTests
 {
     const string NewGame = "wait 3\nclick GameMain/UIRoot/LoginPanel/NewGameBtn\nwait 1\nclick GameMain/UIRoot/GameStartPanel/StartBtn\nwait 5\n";
-    // build item {0} of the menu on the tile at screen point {1}: select, tap a tile, tap it again
-    const string Build = "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[{0}]\nwait 1\n" +
+    // build item {0} of the menu on the tile at screen point {1}: select, move the camera as {2} says, tap a tile, tap it again
+    const string Build = "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[{0}]\nwait 1\n{2}" +
         "mouse down {1}\nmouse up {1}\nwait 0.1\nmouse down {1}\nmouse up {1}\nwait 1\n";
 
     [Fact]
@@ -40,7 +40,7 @@ public class BattleTests
     public void ExploringALockedPartWinsTheBattleWritesTheRewardsAndUnlocksIt()
     {
         var output = StartTests.RunStart(NewGame + "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
-            string.Format(Build, 1, "798 605") + string.Format(Build, 2, "960 560") + "mouse down 1176 479\nmouse up 1176 479\nwait 1\n" +
+            string.Format(Build, 1, "760 608", StartTests.CameraUp) + string.Format(Build, 2, "960 560", "") + "mouse down 1176 479\nmouse up 1176 479\nwait 1\n" +
             "click GameMain/UIRoot/ExplorePanel/ScrollView/Content/ActorInfo(Clone)\nwait 0.5\nclick GameMain/UIRoot/ExplorePanel/StartBtn\nwait 90\nscreen GameMain/UIRoot/BattleResultPanel\n" +
             "click GameMain/UIRoot/BattleResultPanel/CloseBtn\nwait 1\nmouse down 1176 479\nmouse up 1176 479\nwait 1\nscreen\nquit\n");
         Assert.Contains("BattleResultPanel/ResearchValueText \"研究点+20", output);
@@ -54,7 +54,7 @@ public class BattleTests
     public void ATeamWhollyDownLosesTheBattleAndTheExploreIsAbandoned()
     {
         var output = StartTests.RunStart(NewGame + "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
-            string.Format(Build, 1, "798 605") + string.Format(Build, 2, "960 560") + StartTests.DebugPanel +
+            string.Format(Build, 1, "760 608", StartTests.CameraUp) + string.Format(Build, 2, "960 560", "") + StartTests.DebugPanel +
             string.Concat(Enumerable.Repeat(StartTests.UnlockPart, 8)) + "click GameMain/UIRoot/DebugPanel/ScrollView/Content/ElmBtn(Clone)[5]\n" + StartTests.CloseDebugPanel +
             "mouse down 1176 479\nmouse up 1176 479\nwait 1\nclick GameMain/UIRoot/ExplorePanel/ScrollView/Content/ActorInfo(Clone)\nwait 0.5\nclick GameMain/UIRoot/ExplorePanel/StartBtn\nwait 12\n" +
             "mouse down 1176 479\nmouse up 1176 479\nwait 1\nscreen GameMain/UIRoot/ExplorePanel\nquit\n");

@@ -5,7 +5,7 @@ public class BuildTests
     private const string NewGame = "wait 3\nclick GameMain/UIRoot/LoginPanel/NewGameBtn\nwait 1\nclick GameMain/UIRoot/GameStartPanel/StartBtn\nwait 5\nclick GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\n";
     private const string Item = "click GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)";
     // a Home at tile (13,16) beside the default road (row y=15); the camera then rests at (0, 7.8)
-    private const string Home = Item + "[1]\nwait 1\n" + "mouse down 798 605\nmouse up 798 605\nwait 0.1\nmouse down 798 605\nmouse up 798 605\nwait 1\n";
+    private const string Home = Item + "[1]\nwait 1\n" + StartTests.CameraUp + "mouse down 760 608\nmouse up 760 608\nwait 0.1\nmouse down 760 608\nmouse up 760 608\nwait 1\n";
     // the first immigrant accepted at the Recruit building, then a Home for them
     private const string ResidentAndHome = "wait 3\nclick GameMain/UIRoot/LoginPanel/NewGameBtn\nwait 1\nclick GameMain/UIRoot/GameStartPanel/StartBtn\nwait 5\n" +
         "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
@@ -43,9 +43,9 @@ public class BuildTests
     [Fact]
     public void HomeGhostMovedBesideTheRoadIsBuiltByTappingIt()
     {
-        // the ghost starts at the screen centre; a tap moves it to tile (13,16) beside the default road, a second tap on it builds
-        const string tap = "mouse down 798 605\nmouse up 798 605\nwait 0.1\n";
-        var output = StartTests.RunStart(NewGame + "click GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" + tap + tap + "wait 1\nscreen MapRoot/BuildTransform\nquit\n");
+        // the ghost starts beside the Recruit building; with the camera moved up, a tap moves it to tile (13,16) beside the default road, a second tap on it builds
+        const string tap = "mouse down 760 608\nmouse up 760 608\nwait 0.1\n";
+        var output = StartTests.RunStart(NewGame + "click GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" + StartTests.CameraUp + tap + tap + "wait 1\nscreen MapRoot/BuildTransform\nquit\n");
         Assert.Matches(@"BuildTransform/住宅_Id:\d+ at \(-1.5, 8.1, 8.1\)", output);
     }
 
@@ -53,7 +53,7 @@ public class BuildTests
     public void RoadToolBuildsAnLPathAndChargesEachNewTile()
     {
         // tap the ghost on (13,13) to start, drag it to (16,15) on the default road: 5 new tiles of the L path cost 10 each
-        var output = StartTests.RunStart(NewGame + Item + "[3]\nwait 1\n" + Tap(960, 514) + Drag(960, 514, 1014, 665) + Tap(1014, 665) +
+        var output = StartTests.RunStart(NewGame + Item + "[3]\nwait 1\n" + StartTests.CameraUp + Tap(960, 514) + Drag(960, 514, 1024, 665) + Tap(1024, 665) +
             "key Mouse1\nwait 245\nclick GameMain/UIRoot/BottomMenuPanel/TownBtn\nwait 1\nclick GameMain/UIRoot/TownInfoPanel/ToggleBtns/ToggleItem(Clone)[1]\nwait 1\n" +
             "screen GameMain/UIRoot/TownInfoPanel/DayReportInfo/BuildValueText\nquit\n");
         Assert.Contains("BuildValueText \"-50\"", output);
@@ -63,8 +63,8 @@ public class BuildTests
     public void MoveToolMovesAHomeButNotTheRecruitNorOffTheRoad()
     {
         var output = StartTests.RunStart(NewGame + Home + BuildMenu + Item + "[5]\nwait 1\n" +
-            Tap(1014, 484) + "screen GameMain/UIRoot/PopMsgPanel\n" + Tap(798, 605) + Drag(798, 605, 690, 665) + Tap(690, 665) + "screen GameMain/UIRoot/PopMsgPanel\n" +
-            Drag(690, 665, 906, 665) + Tap(906, 665) + "key Mouse1\nwait 0.5\nscreen MapRoot/BuildTransform\nquit\n");
+            Tap(1014, 484) + "screen GameMain/UIRoot/PopMsgPanel\n" + Tap(760, 608) + Drag(760, 608, 652, 668) + Tap(652, 668) + "screen GameMain/UIRoot/PopMsgPanel\n" +
+            Drag(652, 668, 935, 708) + Tap(935, 708) + "key Mouse1\nwait 0.5\nscreen MapRoot/BuildTransform\nquit\n");
         Assert.Contains("Text \"该建筑不能移动\"", output);
         Assert.Contains("Text \"这里不能放置\"", output);
         Assert.Matches(@"BuildTransform/住宅_Id:\d+ at \(-0.5, 8.7, 8.7\)", output);
@@ -76,8 +76,8 @@ public class BuildTests
     {
         // the two road tiles by the Home go back to grass (the Home loses its road), the Recruit can't go, the Home goes in 5 s
         var output = StartTests.RunStart(NewGame + Home + BuildMenu + Item + "[4]\nwait 1\n" +
-            Tap(852, 575, 2) + Tap(906, 605, 2) + "screen MapRoot/BuildTransform\n" + Tap(798, 605, 2) + Tap(1014, 484, 2) + Tap(798, 605, 2) + "screen GameMain/UIRoot/PopMsgPanel\n" +
-            "key Mouse1\nwait 1\n" + Tap(798, 605) + "wait 1\nscreen GameMain/UIRoot/DismantleTimePanel\nwait 5\nscreen\nscreen MapRoot/BuildTransform\nquit\n");
+            Tap(852, 575, 2) + Tap(906, 605, 2) + "screen MapRoot/BuildTransform\n" + Tap(760, 608, 2) + Tap(1014, 484, 2) + Tap(760, 608, 2) + "screen GameMain/UIRoot/PopMsgPanel\n" +
+            "key Mouse1\nwait 1\n" + Tap(760, 608) + "wait 1\nscreen GameMain/UIRoot/DismantleTimePanel\nwait 5\nscreen\nscreen MapRoot/BuildTransform\nquit\n");
         Assert.Matches(@"住宅_Id:\d+/DisableRender", output);
         Assert.Contains("Text \"该建筑不能拆除\"", output);
         Assert.Contains("Text \"住宅开始拆除，需要5秒\"", output);
@@ -91,7 +91,7 @@ public class BuildTests
     public void RepairToolRefusesABuildingAtFullHp()
     {
         var output = StartTests.RunStart(NewGame + Home + BuildMenu + Item + "[6]\nwait 1\n" +
-            Tap(798, 605, 2) + "screen GameMain/UIRoot/PopMsgPanel\nquit\n");
+            Tap(760, 608, 2) + "screen GameMain/UIRoot/PopMsgPanel\nquit\n");
         Assert.Contains("Text \"该建筑无需修理\"", output);
     }
 
@@ -118,7 +118,7 @@ public class BuildTests
     public void HomePanelRaisesTheTaxAndMovesTheResidentOutThroughWorkerSelect()
     {
         const string panel = "GameMain/UIRoot/HomeBuildInfoPanel/";
-        var output = StartTests.RunStart(ResidentAndHome + Tap(798, 605) + "wait 1\nclick " + panel + "TaxUpperBtn\nscreen GameMain/UIRoot/HomeBuildInfoPanel\n" +
+        var output = StartTests.RunStart(ResidentAndHome + Tap(760, 608) + "wait 1\nclick " + panel + "TaxUpperBtn\nscreen GameMain/UIRoot/HomeBuildInfoPanel\n" +
             "click " + panel + "AssignerBg\nwait 0.5\nclick GameMain/UIRoot/WorkerSelectPanel/ScrollView/Content/ActorInfo(Clone)\nclick GameMain/UIRoot/WorkerSelectPanel/SureBtn\nwait 0.5\n" +
             "screen " + panel + "AssignerNameText\nquit\n");
         Assert.Contains("TaxValueText \"5%\"", output);

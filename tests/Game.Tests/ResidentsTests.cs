@@ -11,8 +11,8 @@ public class ResidentsTests
     const string Accept = "mouse down 960 540\nmouse up 960 540\nwait 1\nscreen GameMain/UIRoot/ImmigrantPanel\n" +
         "click GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n";
     // a Home at (12,16) (the resident moves in) and a Farm at (14,16) beside the road: select, tap a tile, tap it again
-    const string Home = "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" +
-        "mouse down 744 575\nmouse up 744 575\nwait 0.1\nmouse down 744 575\nmouse up 744 575\nwait 1\n";
+    const string Home = "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" + StartTests.CameraUp +
+        "mouse down 693 569\nmouse up 693 569\nwait 0.1\nmouse down 693 569\nmouse up 693 569\nwait 1\n";
     const string Town = Home +
         "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ToggleBtns/ToggleItem(Clone)[1]\nwait 0.5\n" +
         "click GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\nmouse down 960 750\nmouse up 960 750\nwait 0.1\nmouse down 960 750\nmouse up 960 750\nwait 1\n";
@@ -27,17 +27,17 @@ public class ResidentsTests
         SeeResident + string.Concat(System.Linq.Enumerable.Repeat("wait 4\nscreen GameMain/UIRoot/ActorPanel/BehaviorDesc\n", 125)) + "click GameMain/UIRoot/ActorPanel/CloseBtn\n" + SeeResident +
         "screen GameMain/UIRoot/ActorPanel\nquit\n"));
 
-    // one resident and no home, followed from the start: the cave's first spawn comes near before the night's raid; on the second day his energy is low
+    // one resident and no home, followed from the start: the cave's spawns come near before the night's raid, at 181 s he walks to one; on the second day his energy is low
     static readonly Lazy<string> AloneTwoDays = new Lazy<string>(() => StartTests.RunStart(NewGame +
         "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
-        "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 1\nclick GameMain/UIRoot/ResidentPanel/SurvivalInfo/ScrollView/Content/ActorInfo(Clone)/SeeSign\nwait 108\n" +
-        "screen GameMain/UIRoot/ActorPanel/BehaviorDesc\nwait 315\nclick GameMain/UIRoot/ActorPanel/CloseBtn\nclick GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 0.5\n" +
+        "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 1\nclick GameMain/UIRoot/ResidentPanel/SurvivalInfo/ScrollView/Content/ActorInfo(Clone)/SeeSign\nwait 181\n" +
+        "screen GameMain/UIRoot/ActorPanel/BehaviorDesc\nwait 242\nclick GameMain/UIRoot/ActorPanel/CloseBtn\nclick GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 0.5\n" +
         "screen GameMain/UIRoot/ResidentPanel/SurvivalInfo\nquit\n"));
     // the weak 王强 and 冯静, a Home each, and two more parts unlocked from the debug panel: 王强 falls in the first night's fight, 冯静 carries him home
     const string Fall = "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)[2]/AcceptBtn\nwait 1\n" +
         "click GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)[0]/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
-        "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" +
-        "mouse down 798 605\nmouse up 798 605\nwait 0.1\nmouse down 798 605\nmouse up 798 605\nwait 11\n" +
+        "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" + StartTests.CameraUp +
+        "mouse down 760 608\nmouse up 760 608\nwait 0.1\nmouse down 760 608\nmouse up 760 608\nwait 11\n" +
         "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" +
         "mouse down 960 750\nmouse up 960 750\nwait 0.1\nmouse down 960 750\nmouse up 960 750\nwait 1\n";
     const string SeeFirstResident = "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 0.1\nclick GameMain/UIRoot/ResidentPanel/SurvivalInfo/ScrollView/Content/ActorInfo(Clone)[0]/SeeSign\nwait 0.1\n" +
@@ -185,9 +185,9 @@ public class ResidentsTests
     [Fact]
     public void AFallenResidentCarriedHomeRecoversThere()
     {
-        // at 265 s he lies by the raid's road, with 冯静 beside him to carry him home (without rest there he would lie on); 20 s later he is up
+        // at 215 s he lies by the raid's road, with 冯静 beside him to carry him home (without rest there he would lie on); 20 s later he is up
         var output = StartTests.RunStart(NewGame + Fall + StartTests.DebugPanel + StartTests.UnlockPart + StartTests.UnlockPart + StartTests.CloseDebugPanel +
-            "wait 265\n" + SeeFirstResident + "wait 20\n" + SeeFirstResident + "quit\n");
+            "wait 215\n" + SeeFirstResident + "wait 20\n" + SeeFirstResident + "quit\n");
         Assert.Contains("【王强】已经死亡。", output);
         var states = Regex.Matches(output, "ActorPanel/BehaviorDesc \"(.*)\"");
         Assert.Equal("倒下", states[0].Groups[1].Value);

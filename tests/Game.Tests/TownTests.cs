@@ -8,8 +8,8 @@ public class TownTests
     private const string Talk = "click GameMain/UIRoot/GuidePanel/StoryTalk\nwait 1\n";
     // unlock the Hotel in the build menu for research and build it beside the road at tile (13,16): the camera starts on the Recruit building
     private const string Hotel = "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[7]\nwait 1\n" +
-        "click GameMain/UIRoot/AlertPanel/SureBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[3]\nwait 1\n" +
-        "mouse down 798 605\nmouse up 798 605\nwait 0.1\nmouse down 798 605\nmouse up 798 605\nwait 1\n";
+        "click GameMain/UIRoot/AlertPanel/SureBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[3]\nwait 1\n" + StartTests.CameraUp +
+        "mouse down 760 608\nmouse up 760 608\nwait 0.1\nmouse down 760 608\nmouse up 760 608\nwait 1\n";
 
     [Fact]
     public void TaskMenuShowsTheFirstTask()
@@ -43,7 +43,7 @@ public class TownTests
     public void PushRewardPanelStandsAfterBuildingAndItsPushGivesItsBuffByVideo()
     {
         var output = StartTests.RunStart(NewGame + "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" +
-            "screen GameMain/UIRoot/BottomMenuPanel\nmouse down 798 605\nmouse up 798 605\nwait 0.1\nmouse down 798 605\nmouse up 798 605\nwait 1\n" + Talk + Talk +
+            "screen GameMain/UIRoot/BottomMenuPanel\n" + StartTests.CameraUp + "mouse down 760 608\nmouse up 760 608\nwait 0.1\nmouse down 760 608\nmouse up 760 608\nwait 1\n" + Talk + Talk +
             "screen GameMain/UIRoot/DateMenuPanel\nscreen GameMain/UIRoot/PushRewardPanel\nclick GameMain/UIRoot/PushRewardPanel/OnceScrollView/Content/OncePush(Clone)/PushItem\nwait 1\n" +
             "screen GameMain/UIRoot/DateMenuPanel\nscreen GameMain/UIRoot/PushRewardPanel\nquit\n");
         Assert.Contains("BottomMenuPanel/BuildPreviewInfo/CostText \"200\"", output);

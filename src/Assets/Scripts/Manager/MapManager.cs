@@ -148,7 +148,7 @@ public class MapManager : Singleton<MapManager>
                 for (int j = searchRect.y; j <= searchRect.height; j++)
                 {
                     ANode searchNode = Model<MapModel, MapModelEventType>.Instance.GetNode(i, j);
-                    if (i == searchRect.x || j == searchRect.y || i == (searchRect.width - 1) || j == (searchRect.height - 1))
+                    if (i == searchRect.x || j == searchRect.y || i == searchRect.width || j == searchRect.height)
                     {
                         if (searchNode != null && searchNode.Walkable)
                         {
@@ -204,7 +204,7 @@ public class MapManager : Singleton<MapManager>
                 for (int j = searchRect.y; j <= searchRect.height; j++)
                 {
                     ANode searchNode = Model<MapModel, MapModelEventType>.Instance.GetNode(i, j);
-                    if (i == searchRect.x || j == searchRect.y || i == (searchRect.width - 1) || j == (searchRect.height - 1))
+                    if (i == searchRect.x || j == searchRect.y || i == searchRect.width || j == searchRect.height)
                     {
                         if (searchNode != null && searchNode.Walkable)
                         {
@@ -573,7 +573,7 @@ public class MapManager : Singleton<MapManager>
     public Vector2Int GetValidBuildIsoPosition(Vector2Int startIsoPosition, bool IsConnectRoad = true)
     {
         ANode node = Model<MapModel, MapModelEventType>.Instance.GetNode(startIsoPosition.x, startIsoPosition.y);
-        if (node != null && node.Buildable && IsPositionAroundRoad(node.IsoPosition))
+        if (node != null && node.Buildable)
         {
             if (!IsConnectRoad)
             {
@@ -597,7 +597,7 @@ public class MapManager : Singleton<MapManager>
                 for (int j = searchRect.y; j <= searchRect.height; j++)
                 {
                     ANode searchNode = Model<MapModel, MapModelEventType>.Instance.GetNode(i, j);
-                    if (i == searchRect.x || j == searchRect.y || i == (searchRect.width - 1) || j == (searchRect.height - 1))
+                    if (i == searchRect.x || j == searchRect.y || i == searchRect.width || j == searchRect.height)
                     {
                         if (searchNode != null && searchNode.Buildable)
                         {
