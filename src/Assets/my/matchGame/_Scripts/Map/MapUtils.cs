@@ -30,8 +30,8 @@ public class MapUtils
         {
             x = partRect.x - width * outside,
             y = partRect.y - height * outside,
-            width = partRect.x + width + width * outside,
-            height = partRect.y + height + height * outside
+            width = width + 2 * width * outside,
+            height = height + 2 * height * outside
         };
         return newRect;
     }
