@@ -44,7 +44,7 @@ public class BattleTests
             "click GameMain/UIRoot/ExplorePanel/ScrollView/Content/ActorInfo(Clone)\nwait 0.5\nclick GameMain/UIRoot/ExplorePanel/StartBtn\nwait 90\nscreen GameMain/UIRoot/BattleResultPanel\n" +
             "click GameMain/UIRoot/BattleResultPanel/CloseBtn\nwait 1\nmouse down 1176 479\nmouse up 1176 479\nwait 1\nscreen\nquit\n");
         Assert.Contains("BattleResultPanel/ResearchValueText \"研究点+20", output);
-        Assert.Contains("ResearchValueText \"240\"", output);
+        Assert.Contains("ResearchValueText \"230\"", output);
         Assert.DoesNotContain("ExplorePanel/TitleText", output);
         Assert.DoesNotContain("Exception", output);
     }

@@ -214,6 +214,10 @@ public class BattleResultPanel : Panel
 
 	private void CloseClickHandler(PointerEventData pData)
 	{
+		if (pData != null)
+		{
+			m_Factor = 1f;
+		}
 		if (m_Rewards != null)
 		{
 			Model<UserModel, UserModelEventType>.Instance.AddOtherIncomeLog(m_Rewards.GetAmount(RewardType.Gold, m_Factor));
