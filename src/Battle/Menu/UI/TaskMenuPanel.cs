@@ -29,6 +29,7 @@ public class TaskMenuPanel : Panel
         TaskVoData task= Model<TaskModel, TaskModelEvent>.Instance.GetAnyProgressTask();
         if (task!=null)
         {
+            Model<UserModel, UserModelEventType>.Instance.RemoveEventListener(UserModelEventType.DateDayUpdate, DayPassHandler);
             m_NameText.text = task.Lo.Name;
             m_DescText.text = task.Lo.Desc;
 
