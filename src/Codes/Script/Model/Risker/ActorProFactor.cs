@@ -30,7 +30,7 @@ public class ActorProFactor
                 Singleton<LogMgr>.Instance.LogWarning("缺少配置:", "Risker_" + fields[i].Name);
                 continue;
             }
-            float value = float.Parse(lo.Content);
+            float value = float.Parse(lo.Content, System.Globalization.CultureInfo.InvariantCulture);
             if (fields[i].FieldType == typeof(int))
                 fields[i].SetValue(this, Mathf.RoundToInt(value));
             else
