@@ -299,7 +299,8 @@ public class VisitorModel: Model<VisitorModel, VisitorModelEventType> {
 
 			while (boxLeft > 0 && pList.Count > 0) {
 				var rIndex = RandomUtils.GetRandom(0, pList.Count - 1);
-				rList[rIndex] = ExplorePointEventType.Box;
+				rList[pList[rIndex]] = ExplorePointEventType.Box;
+				pList.RemoveAt(rIndex);
 				boxLeft--;
 			}
 		}
