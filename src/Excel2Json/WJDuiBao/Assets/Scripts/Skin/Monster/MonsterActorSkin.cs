@@ -9,7 +9,7 @@ public class MonsterActorSkin : BaseSkin<SkinVo>, IActorSkin
 {
     protected ActorActionHandler m_ActionHandler;
 
-    protected float m_SpeedRate;
+    protected float m_SpeedRate = 1f;
 
     protected ActionType m_Action;
     protected ActionStateType m_ActionState;
@@ -60,7 +60,9 @@ public class MonsterActorSkin : BaseSkin<SkinVo>, IActorSkin
         {
             m_ActionHandler = m_Skin.GetComponent<ActorActionHandler>();
             m_ActionHandler.enabled = true;
+            m_ActionHandler.PlayAction(m_Action, m_ActionCallback, m_ActionCallbackArgs);
         }
+        m_ActionHandler.SpeedRate = m_SpeedRate;
         if (m_SkinBinder == null)
         {
             m_SkinBinder = m_Skin.GetComponent<MonsterSkinBinder>();
