@@ -15,13 +15,13 @@ public class ResidentSkinBinder : MonoBehaviour
     void Awake()
     {
         // 未在预制体里绑定的节点按名称查找
-        ShootPoint = ShootPoint ?? Node("ShootPoint").gameObject;
-        Bullet = Bullet ?? Node("Bullet").gameObject;
-        AidContainer = AidContainer ?? Node("AidContainer").gameObject;
-        Coat = Coat ?? Part("Coat"); LArmCoat = LArmCoat ?? Part("LArmCoat"); RArmCoat = RArmCoat ?? Part("RArmCoat");
-        HairBack = HairBack ?? Part("HairBack"); HairFront = HairFront ?? Part("HairFront"); HeadWear = HeadWear ?? Part("HeadWear");
-        Brow = Brow ?? Part("Brow"); Eyes = Eyes ?? Part("Eyes"); Mouth = Mouth ?? Part("Mouth");
-        LWeapon = LWeapon ?? Part("LWeapon"); RWeapon = RWeapon ?? Part("RWeapon");
+        ShootPoint = ShootPoint != null ? ShootPoint : Node("ShootPoint").gameObject;
+        Bullet = Bullet != null ? Bullet : Node("Bullet").gameObject;
+        AidContainer = AidContainer != null ? AidContainer : Node("AidContainer").gameObject;
+        Coat = Coat != null ? Coat : Part("Coat"); LArmCoat = LArmCoat != null ? LArmCoat : Part("LArmCoat"); RArmCoat = RArmCoat != null ? RArmCoat : Part("RArmCoat");
+        HairBack = HairBack != null ? HairBack : Part("HairBack"); HairFront = HairFront != null ? HairFront : Part("HairFront"); HeadWear = HeadWear != null ? HeadWear : Part("HeadWear");
+        Brow = Brow != null ? Brow : Part("Brow"); Eyes = Eyes != null ? Eyes : Part("Eyes"); Mouth = Mouth != null ? Mouth : Part("Mouth");
+        LWeapon = LWeapon != null ? LWeapon : Part("LWeapon"); RWeapon = RWeapon != null ? RWeapon : Part("RWeapon");
         if (SpriteSkinColorList.Count <= 0) SpriteSkinColorList.Add(Part("Body"));
     }
 
