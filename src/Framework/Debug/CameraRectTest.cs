@@ -162,7 +162,7 @@ public class CameraRectTest : MonoBehaviour
 
         Singleton<LogMgr>.Instance.Log(m_Camera.pixelRect);
 
-        var tgp = new Vector3(x, y);
+        var tgp = new Vector3(x, y, m_Camera.transform.position.z);
         if (tgp.x <= actRect.xMin)
         {
             tgp.x = actRect.xMin;
