@@ -123,7 +123,7 @@ public class ActorProUtils
             factor.BaseHp +
             factor.BaseHpFatcor * (baseProVo.BaseBattleAbility - 1) +
             (factor.BaseHpGrowFatcor + factor.HpGrowFatcor * (baseProVo.BaseBattleAbility - 1)) * (level - 1) +
-            factor.HpFixFatcor * (proVo.BattleAbility - baseProVo.BattleAbility) +
+            factor.HpFixFatcor * (proVo.BattleAbility - baseProVo.BaseBattleAbility) +
             actor.GetUsingEquipFixPro(ActorProType.HpMax)
 
             );
