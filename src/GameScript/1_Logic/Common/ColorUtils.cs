@@ -29,7 +29,7 @@ public class ColorUtils
     /// <param name="color">颜色值如：0xABCDEF</param>
     public static string SetTextColor(string str, int color)
     {
-        return SetTextColor(str, "#" + color.ToString("X"));
+        return SetTextColor(str, "#" + color.ToString("X6"));
     }
 
 }
