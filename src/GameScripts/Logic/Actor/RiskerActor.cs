@@ -444,7 +444,7 @@ public class RiskerActor : ResidentActor
     {
         get
         {
-            var baseDef = ProVo.Atk + GetBuffFixPro(ActorProType.Def);
+            var baseDef = ProVo.Def + GetBuffFixPro(ActorProType.Def);
             var ratio = Mathf.Clamp(1f + GetBuffFixRatePro(ActorProType.Def) + Model<PlayerBuffModel, PlayerBuffModelEventType>.Instance.GetProFixRate(PlayerBuffType.ResidentDef), 0.1f, int.MaxValue);
             return Mathf.FloorToInt(baseDef * ratio);
         }
