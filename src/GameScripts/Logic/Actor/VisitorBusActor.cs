@@ -28,7 +28,7 @@ public class VisitorBusActor : BaseActor
         if (unit != null && !m_BusVo.LeaveActors.Contains(id))
         {
             m_BusVo.LeaveActors.Add(id);
-            unit.DisplayObject.transform.SetParent(unit.DisplayObject.transform);
+            unit.DisplayObject.transform.SetParent(m_Root);
             unit.Visible = false;
             VisitorGroupVo vo = Model<VisitorModel, VisitorModelEventType>.Instance.GetVisitorGroupVo(m_BusVo.Hotel);
             if (m_BusVo.LeaveActors.Count >= vo.Visitors.Count)
