@@ -46,9 +46,10 @@ public class MonoBehaviourEventListener<T> : MonoBehaviour, IEventListener<T>
         List<Action<IEventListener<T>, object>> list;
         if (m_Store.TryGetValue(type, out list) && list != null)
         {
-            for (int i = 0; i < list.Count; i++)
+            var snapshot = list.ToArray();
+            for (int i = 0; i < snapshot.Length; i++)
             {
-                var handler = list[i];
+                var handler = snapshot[i];
                 handler.Invoke(this, args);
             }
         }
