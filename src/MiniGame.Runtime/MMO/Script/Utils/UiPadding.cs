@@ -22,7 +22,7 @@ public class UiPadding : MonoBehaviour
                 if (anchorMin.x.Equals(0))
                 {
                     float arv = (uiRate - MaxRate) / 2;
-                    float offset = arv * UIManager.Instance.CanvasSize.x;
+                    float offset = arv * UIManager.Instance.CanvasSize.y;
                     rectTransform.anchoredPosition = new Vector3(rectTransform.anchoredPosition.x + offset,
                         rectTransform.anchoredPosition.y);
                     return;
@@ -35,7 +35,7 @@ public class UiPadding : MonoBehaviour
                 if (anchorMin.x.Equals(1))
                 {
                     float arv = (uiRate - MaxRate) / 2;
-                    float offset = -arv * UIManager.Instance.CanvasSize.x;
+                    float offset = -arv * UIManager.Instance.CanvasSize.y;
                     rectTransform.anchoredPosition = new Vector3(rectTransform.anchoredPosition.x + offset,
                         rectTransform.anchoredPosition.y);
                 }
