@@ -146,7 +146,7 @@ public class TaskModel : Model<TaskModel, TaskModelEvent>
                 }
             }
         }
-        else
+        else if (m_ProgressStore.Count == 0)
         {
             RemoveEventListeners();
         }
