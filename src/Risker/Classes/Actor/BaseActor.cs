@@ -307,7 +307,7 @@ public abstract class BaseActor : EventListener<ActorProType>, IActor, IEventLis
     /// </summary>
     protected virtual void InitPackages()
     {
-        m_Vo.Packages.Clear();
+        m_Packages.Clear();
         if (m_Vo.Packages.Count <= 0)
         {
             return;
