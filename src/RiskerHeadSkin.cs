@@ -61,7 +61,7 @@ public class RiskerHeadSkin: IHeadSkin, IPoolInstance
         Scale = Scale;
         m_Skin.transform.localPosition = Vector3.zero;
         
-        m_Skin.SetActive(true);
+        m_Skin.SetActive(m_Visible);
         
         UpdateSkin();
     }
