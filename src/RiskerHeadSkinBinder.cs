@@ -10,8 +10,8 @@ public class RiskerHeadSkinBinder : MonoBehaviour
     void Awake()
     {
         // 未在预制体里绑定的节点按名称查找
-        Head = Head ?? Part("Head"); HairBack = HairBack ?? Part("HairBack"); HairFront = HairFront ?? Part("HairFront");
-        Headwear = Headwear ?? Part("Headwear"); Brow = Brow ?? Part("Brow"); Eyes = Eyes ?? Part("Eyes"); Mouth = Mouth ?? Part("Mouth");
+        Head = Head ? Head : Part("Head"); HairBack = HairBack ? HairBack : Part("HairBack"); HairFront = HairFront ? HairFront : Part("HairFront");
+        Headwear = Headwear ? Headwear : Part("Headwear"); Brow = Brow ? Brow : Part("Brow"); Eyes = Eyes ? Eyes : Part("Eyes"); Mouth = Mouth ? Mouth : Part("Mouth");
     }
 
     private SpriteRenderer Part(string name)
