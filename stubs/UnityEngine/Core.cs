@@ -226,6 +226,7 @@ namespace UnityEngine
                 m_Enabled = value;
                 if (this is MonoBehaviour mb && !m_GameObject.m_IsAsset && m_GameObject.activeInHierarchy)
                 { if (value) PlayerLoopRunner.Activate(mb); else PlayerLoopRunner.Deactivate(mb); }
+                if (value && this is Collider collider) Physics.Rejoin(collider);
             }
         }
         public bool isActiveAndEnabled => m_Enabled && m_GameObject.activeInHierarchy;

@@ -78,6 +78,8 @@ namespace UnityEngine
             foreach (var p in s_Touching) if (!now.Contains(p)) { Send(p.Item1, "OnTriggerExit", p.Item2); Send(p.Item2, "OnTriggerExit", p.Item1); }
             s_Touching = now;
         }
+        // a collider enabled again is a new shape to the physics: what it touches starts touching it again
+        internal static void Rejoin(Collider collider) => s_Touching.RemoveWhere(p => p.Item1 == collider || p.Item2 == collider);
         static void Send(Collider c, string message, Collider other)
         {
             if (Object.Alive(c)) foreach (var b in c.gameObject.GetComponents<MonoBehaviour>()) PlayerLoopRunner.CallByName(b, message, other);

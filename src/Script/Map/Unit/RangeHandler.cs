@@ -44,7 +44,11 @@ public class RangeHandler : MonoBehaviourEventListener<RangeEventType>
         }
         m_CareForceType = careForceType;
        
-        var colliderHandler = this.gameObject.AddComponent<SphereColliderHandler>();
+        var colliderHandler = m_Collider as SphereColliderHandler;
+        if (colliderHandler == null)
+        {
+            colliderHandler = this.gameObject.AddComponent<SphereColliderHandler>();
+        }
         colliderHandler.Init(m_Unit.KeyCode, TriggerEnter, TriggerExit, offset, size);
         m_Collider = colliderHandler;
         this.Enabled = true;
@@ -69,7 +73,11 @@ public class RangeHandler : MonoBehaviourEventListener<RangeEventType>
             m_CareTags[i] = careTagTypes[i].ToString();
         }
         m_CareForceType = careForceType;
-        var colliderHandler = this.gameObject.AddComponent<BoxColliderHandler>();
+        var colliderHandler = m_Collider as BoxColliderHandler;
+        if (colliderHandler == null)
+        {
+            colliderHandler = this.gameObject.AddComponent<BoxColliderHandler>();
+        }
         colliderHandler.Init(m_Unit.KeyCode, TriggerEnter, TriggerExit, offset, size);
         m_Collider = colliderHandler;
         this.Enabled = true;
@@ -95,7 +103,11 @@ public class RangeHandler : MonoBehaviourEventListener<RangeEventType>
         }
         m_CareForceType = careForceType;
 
-        var colliderHandler = this.gameObject.AddComponent<TileColliderHandler>();
+        var colliderHandler = m_Collider as TileColliderHandler;
+        if (colliderHandler == null)
+        {
+            colliderHandler = this.gameObject.AddComponent<TileColliderHandler>();
+        }
         colliderHandler.Init(m_Unit.KeyCode, TriggerEnter, TriggerExit, size);
         m_Collider = colliderHandler;
         this.Enabled = true;
