@@ -59,7 +59,7 @@ public class RangePainter : MonoBehaviour
         m_LastRadius = 0;
         if (m_LineRender != null)
         {
-            GameObject.Destroy(m_LineRender);
+            GameObject.DestroyImmediate(m_LineRender);
             m_LineRender = null;
         }
     }
