@@ -114,7 +114,12 @@ public class ImmigrantPanel : Panel {
     }
 
     private void GoldUpdateHandler(IEventListener<WalletModelEvent> target, object args = null) {
-        var refreshResidentCost = Actor.RecruitCostConfigLO.Get(Model<RiskerModel, RiskerModelEvent>.Instance.ResidentAmount + 1).RefreshCost;
+        var recruitCostConfigLO = Actor.RecruitCostConfigLO.Get(Model<RiskerModel, RiskerModelEvent>.Instance.ResidentAmount + 1);
+        if (recruitCostConfigLO == null) {
+            return;
+        }
+
+        var refreshResidentCost = recruitCostConfigLO.RefreshCost;
         if (refreshResidentCost > Model<WalletModel, WalletModelEvent>.Instance.Gold) {
             m_GoldValueText.color = GoldNotEnoughColor;
         }
@@ -153,6 +158,10 @@ public class ImmigrantPanel : Panel {
     private void RefreshClickHandler(PointerEventData eData) {
         if (Model<UserModel, UserModelEventType>.Instance.AppPlatformType == AppPlatformType.PC) {
             var recruitCostConfigLO = Actor.RecruitCostConfigLO.Get(Model<RiskerModel, RiskerModelEvent>.Instance.ResidentAmount + 1);
+            if (recruitCostConfigLO == null) {
+                return;
+            }
+
             if (recruitCostConfigLO.RefreshCost > Model<WalletModel, WalletModelEvent>.Instance.Gold) {
                 Singleton<PopMgr>.Instance.Show(LaMgr.GetLa("Common_Pop_NotEnoughGold"));
                 return;
