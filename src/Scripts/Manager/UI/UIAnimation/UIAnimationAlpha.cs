@@ -154,7 +154,6 @@ public class UIAnimationAlpha : MonoBehaviour, IUIAnimation
         for (int i = 0; i < m_ImageList.Length; i++)
         {
             var img = m_ImageList[i];
-            img.color = new Color(img.color.r, img.color.g, img.color.b, FromAlpha);
 
             var tweener = DOTweenModuleUI.DOFade(img, FromAlpha, CloseDuration);
             tweener.SetDelay(CloseDelay).SetEase(CloseEase).OnComplete(OnCompleteHandler).PlayForward();
@@ -163,7 +162,6 @@ public class UIAnimationAlpha : MonoBehaviour, IUIAnimation
         for (int i = 0; i < m_SpriteList.Length; i++)
         {
             var img = m_SpriteList[i];
-            img.color = new Color(img.color.r, img.color.g, img.color.b, FromAlpha);
             var tweener = DOTweenModuleSprite.DOFade(m_SpriteList[i], FromAlpha, CloseDuration);
             tweener.SetDelay(CloseDelay).SetEase(CloseEase).OnComplete(OnCompleteHandler).PlayForward();
             m_Tweeners.Add(tweener);
