@@ -109,6 +109,7 @@ public class ItemModel : Model<ItemModel, BaseModelEvent>
 
     public ItemVoData GetValidItemFromType(ResidentActor actor, ItemType type, int minLevel, int maxLevel, int gold)
     {
+        ItemVoData result = null;
         if (m_TypeStore.ContainsKey(type))
         {
             List<ItemVoData> list = m_TypeStore[type];
@@ -126,6 +127,8 @@ public class ItemModel : Model<ItemModel, BaseModelEvent>
                             if (proxy == null)
                             {
                                 proxy = ptAlter;
+                                proxy.PathDistance = actor.GetWorkDistance(proxy);
+                                result = itemVo;
                             }
                             else
                             {
@@ -135,17 +138,17 @@ public class ItemModel : Model<ItemModel, BaseModelEvent>
                                     if (ptAlter.PathDistance < proxy.PathDistance)
                                     {
                                         proxy = ptAlter;
+                                        result = itemVo;
                                     }
                                 }
                             }
                         }
-                        break;
                     }
                 }
             }
         }
 
-        return null;
+        return result;
     }
 
     public List<ItemVoData> GetItemListFromType(ItemType type, int minLevel, int maxLevel, int gold)
