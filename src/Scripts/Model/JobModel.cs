@@ -116,19 +116,18 @@ public class JobModel : Model<JobModel, BaseModelEvent>
             if (it.Current.Value <= 0)
             {
                 searchedId = it.Current.Key;
-                break;
-            }
-        }
 
-        if (searchedId > 0)
-        {
-            var owner = Singleton<MapManager>.Instance.GetUnit(id);
-            var aider = Singleton<MapManager>.Instance.GetUnit(searchedId);
+                if (searchedId > 0)
+                {
+                    var owner = Singleton<MapManager>.Instance.GetUnit(id);
+                    var aider = Singleton<MapManager>.Instance.GetUnit(searchedId);
 
-            if (owner != null && aider != null && Singleton<MapManager>.Instance.FindPath(owner.Position, aider.Position, true, true, true) != null)
-            {
-                m_AidRelationDic[searchedId] = id;
-                return searchedId;
+                    if (owner != null && aider != null && Singleton<MapManager>.Instance.FindPath(owner.Position, aider.Position, true, true, true) != null)
+                    {
+                        m_AidRelationDic[searchedId] = id;
+                        return searchedId;
+                    }
+                }
             }
         }
 
