@@ -104,6 +104,9 @@ public class ActorChatPop : IPoolInstance {
 
     public void Recover() {
         ClearDelayTime();
+        if (m_RootGo != null) {
+            m_RootGo.SetActive(false);
+        }
         m_ChatLogs.Clear();
         m_Offset = Vector3.zero;
         m_Visible = false;
