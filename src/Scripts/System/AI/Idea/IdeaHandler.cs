@@ -35,6 +35,7 @@ public class IdeaHandler {
         if (m_Actor.IdeaStateType == m_IdeaStateType) {
             return;
         }
+        m_IdeaStateType = m_Actor.IdeaStateType;
         
         // 清除当前行为
         ClearIdeaParsers();
