@@ -32,6 +32,7 @@ public class AStarPlayer : MonoBehaviour {
             m_Path = Singleton<MapManager>.Instance.FindPath(transform.position, pos, true, true);
             if (m_Path != null) {
                 m_DrawPath = m_Path;
+                m_Progress = 0;
                 stopMove = false;
             }
         }
