@@ -23,7 +23,7 @@ public class TestCircleLine : MonoBehaviour
             DestroyImmediate(m_LineRender);
             m_LineRender = null;
         }
-        else
+        if (m_LineRender == null)
         {
             m_LineRender = gameObject.AddComponent<LineRenderer>();
             m_LineRender.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
