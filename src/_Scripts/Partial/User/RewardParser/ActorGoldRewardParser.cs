@@ -30,6 +30,7 @@ public class ActorGoldRewardParser : BaseRewardParser
         {
             int exchangeAmount = Mathf.CeilToInt(m_Amount * (factor + actor.GetNatureFixRewardRate(Type) + Model<PlayerBuffModel, PlayerBuffModelEventType>.Instance.GetProFixRate(PlayerBuffType.ResidentGold)) * FixFactor);
             //赚米税率
+            int grossAmount = exchangeAmount;
             exchangeAmount = Mathf.Max(Mathf.CeilToInt(exchangeAmount * (1f - Model<UserModel, UserModelEventType>.Instance.TaxRate)), 1);
             actor.Gold += exchangeAmount;
             RewardPopArgs popArgs = ActorProUtils.GetRewardPopArgs(actor.Id.ToString(), Type, exchangeAmount, null, isCrit);
@@ -39,7 +40,7 @@ public class ActorGoldRewardParser : BaseRewardParser
             }
 
 
-            int taxAmount = Mathf.Max(Mathf.CeilToInt(exchangeAmount * Model<UserModel, UserModelEventType>.Instance.TaxRate), 1);
+            int taxAmount = Mathf.Max(grossAmount - exchangeAmount, 0);
             Model<WalletModel, WalletModelEvent>.Instance.Gold += taxAmount;
             Model<UserModel, UserModelEventType>.Instance.AddTaxLog(taxAmount);
         }
