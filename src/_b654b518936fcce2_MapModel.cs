@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Map;
 using Common;
@@ -447,10 +448,10 @@ public class MapModel : Model<MapModel, MapModelEventType>, IMap
         {
             var waterRateSetting = GameSettingLO.Get("Map_WaterRate");
             var waterDensitySetting = GameSettingLO.Get("Map_WaterDensity");
-            var waterRate = float.Parse(waterRateSetting.Content);
+            var waterRate = float.Parse(waterRateSetting.Content, CultureInfo.InvariantCulture);
             if (waterRate > 0f)
             {
-                var density = Mathf.Clamp(float.Parse(waterDensitySetting.Content), 0f, 1f);
+                var density = Mathf.Clamp(float.Parse(waterDensitySetting.Content, CultureInfo.InvariantCulture), 0f, 1f);
                 var total = Mathf.RoundToInt(positions.Count * waterRate);
                 var dirs = MapType.FourDirection.ToList();
                 var randomIndex = positions.Count > 0 ? RandomUtils.GetRandom(0, positions.Count - 1) : -1;
@@ -715,7 +716,11 @@ public class MapModel : Model<MapModel, MapModelEventType>, IMap
                 if (tile != null)
                 {
                     var proxy = Model<BuildModel, BuildModelEventType>.Instance.GetBuild(tile.IsoPosition);
-                    if (tile.PartType == MapPartType.Unknown)
+                    if (tile.RuleType == TileRuleType.Water)
+                    {
+                        tile.Node.Type = AStarNodeState.Disable;
+                    }
+                    else if (tile.PartType == MapPartType.Unknown)
                     {
                         tile.Node.Type = AStarNodeState.Walkable;
                     }
