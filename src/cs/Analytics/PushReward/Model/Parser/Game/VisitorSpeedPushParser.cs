@@ -64,7 +64,7 @@ public class VisitorSpeedPushParser : BuffPushRewardParser
 
     protected override void Start()
     {
-        m_BuildCapacityLimit = float.Parse(m_Lo.Args);
+        m_BuildCapacityLimit = float.Parse(m_Lo.Args, System.Globalization.CultureInfo.InvariantCulture);
         base.Start();
     }
     #endregion
