@@ -58,6 +58,7 @@ public class UpdateManager : Singleton<UpdateManager>
     public void OnFixedUpdate(float deltaTime)
     {
         OnForceFixedUpdate(deltaTime);
+    FixedUpdateStart:
         // 判断是否执行更新
         if (m_IsRunning == false)
         {
@@ -84,8 +85,7 @@ public class UpdateManager : Singleton<UpdateManager>
 
         if (m_IsFixedUpdateRemove)
         {
-            OnFixedUpdate(deltaTime);
-            return;
+            goto FixedUpdateStart;
         }
 
         m_FixedUpdateCalledList.Clear();
@@ -129,6 +129,7 @@ public class UpdateManager : Singleton<UpdateManager>
     public void OnUpdate(float deltaTime)
     {
         OnForceUpdate(deltaTime);
+    UpdateStart:
         //判断是否执行更新
         if (m_IsRunning == false)
         {
@@ -159,8 +160,7 @@ public class UpdateManager : Singleton<UpdateManager>
 
         if (m_IsUpdateRemove)
         {
-            OnUpdate(deltaTime);
-            return;
+            goto UpdateStart;
         }
 
         m_UpdateCalledList.Clear();
@@ -208,6 +208,7 @@ public class UpdateManager : Singleton<UpdateManager>
     public void OnLateUpdate(float deltaTime)
     {
         OnForceLateUpdate(deltaTime);
+    LateUpdateStart:
         //判断是否执行更新
         if (m_IsRunning == false)
         {
@@ -237,8 +238,7 @@ public class UpdateManager : Singleton<UpdateManager>
 
         if (m_IsLateUpdateRemove)
         {
-            OnLateUpdate(deltaTime);
-            return;
+            goto LateUpdateStart;
         }
 
         m_LateUpdateCalledList.Clear();
