@@ -25,7 +25,7 @@ public class LoginStage : BaseStage, IProgressHandler
         }
         else
         {
-            m_IsLocalDataPrepare = true;
+            LocalDataLoadCompleteHandler();
         }
 
         UIManager.Instance.Open(typeof(SceneLoadingPanel), LayerType.Loading, args);
