@@ -293,7 +293,9 @@ public class BuildProxy : MonoBehaviourEventListener<BuildUpdateType>, IComparab
         if(m_Lo.IsConnectRoad == false)
         {
             m_IsValid = true;
-            m_DisableGo.SetActive(false);
+            if(m_DisableGo != null) {
+                m_DisableGo.SetActive(false);
+            }
             return;
         }
 
