@@ -53,7 +53,7 @@ public class CaveModel : Model<CaveModel, CaveModelEventType>
         m_AdvertisingRewardCondition = GameSetting.Content;
 
         GameSetting = GameSettingLO.Get("User_CaveAdvertisingRewardFactor");
-        m_AdvertisingRewardFactor = float.Parse(GameSetting.Content);
+        m_AdvertisingRewardFactor = float.Parse(GameSetting.Content, global::System.Globalization.CultureInfo.InvariantCulture);
     }
     
     public void Init()
@@ -75,6 +75,12 @@ public class CaveModel : Model<CaveModel, CaveModelEventType>
         }
 
         Model<MapModel, MapModelEventType>.Instance.AddEventListener(MapModelEventType.MapPartChange, MapPartStateUpdateHandler);
+
+        CaveRuleLO initRuleLo = GetCaveLo();
+        if (m_TimerId <= 0 && initRuleLo != null)
+        {
+            m_TimerId = Singleton<TimerHeap>.Instance.CallLater(initRuleLo.CaveSpawnCD, TimerDoneHandler);
+        }
     }
 
     private void MapPartStateUpdateHandler(IEventListener<MapModelEventType> target, object args)
