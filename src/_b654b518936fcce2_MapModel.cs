@@ -533,7 +533,7 @@ public class MapModel : Model<MapModel, MapModelEventType>, IMap
             var caveConfig = configDic[BuildType.Cave][0];
             var caveSetting = GameSettingLO.Get("Map_InitCave");
             var enemyTimes = GameSettingLO.Get("Map_InitCaveSpawnEnemyRandomTime").Content.Split('|');
-            Vector2 enemyTime = new Vector2(float.Parse(enemyTimes[0]), float.Parse(enemyTimes[1]));
+            Vector2 enemyTime = new Vector2(float.Parse(enemyTimes[0], CultureInfo.InvariantCulture), float.Parse(enemyTimes[1], CultureInfo.InvariantCulture));
             var caveInitialAreas = new List<MapPartVo>();
             for (var i = 0; i < mapParts.Count; i++)
             {
@@ -542,7 +542,7 @@ public class MapModel : Model<MapModel, MapModelEventType>, IMap
                     caveInitialAreas.Add(mapParts[i]);
                 }
             }
-            for (var i = Mathf.FloorToInt(total * float.Parse(caveSetting.Content)); i > 0 && positions.Count > 0; i--)
+            for (var i = Mathf.FloorToInt(total * float.Parse(caveSetting.Content, CultureInfo.InvariantCulture)); i > 0 && positions.Count > 0; i--)
             {
                 var randomIndex = RandomUtils.GetRandom(0, positions.Count - 1);
                 var caveTilePos = positions[randomIndex];
@@ -562,10 +562,10 @@ public class MapModel : Model<MapModel, MapModelEventType>, IMap
             BuildConfigLO curConfig = null;
             var rateSetting = GameSettingLO.Get("Map_DecorateRate");
             var densitySetting = GameSettingLO.Get("Map_DecorateDensity");
-            var rate = float.Parse(rateSetting.Content);
+            var rate = float.Parse(rateSetting.Content, CultureInfo.InvariantCulture);
             if (rate > 0f)
             {
-                var density = Mathf.Clamp(float.Parse(densitySetting.Content), 0f, 1f);
+                var density = Mathf.Clamp(float.Parse(densitySetting.Content, CultureInfo.InvariantCulture), 0f, 1f);
                 var dirs = MapType.EightDirection.ToList();
                 var decorateTotal = Mathf.RoundToInt(positions.Count * rate);
                 var randomIndex = positions.Count > 0 ? RandomUtils.GetRandom(0, positions.Count - 1) : -1;

@@ -43,7 +43,7 @@ public class VisitorModel: Model<VisitorModel, VisitorModelEventType> {
 				var vo = new FriendshipDescVo();
 				vo.CompareValue = int.Parse(dic["Value"]);
 				vo.Desc = LaMgr.GetLa(dic["La"]);
-				vo.CoolTime = float.Parse(dic["Time"]);
+				vo.CoolTime = float.Parse(dic["Time"], System.Globalization.CultureInfo.InvariantCulture);
 				m_FriendshipDesc.Add(vo);
 			}
 		}
@@ -55,7 +55,7 @@ public class VisitorModel: Model<VisitorModel, VisitorModelEventType> {
 		m_AddFriendshipPerVisit = int.Parse(setting.Content);
 
 		setting = GameSettingLO.Get("Visitor_BusMoveSpeed");
-		m_VisitorBusMoveSpeed = float.Parse(setting.Content);
+		m_VisitorBusMoveSpeed = float.Parse(setting.Content, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public void Init() {

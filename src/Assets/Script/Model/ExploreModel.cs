@@ -26,7 +26,7 @@ public class ExploreModel : Model<ExploreModel, ExploreModelEventType>
         var settingLO = GameSettingLO.Get("User_ExploreAdvertisingRewardUnlock");
         m_AdvertisingRewardCondition = settingLO.Content;
         var rewardFactorLO = GameSettingLO.Get("User_ExploreAdvertisingRewardFactor");
-        m_AdvertisingRewardFactor = float.Parse(rewardFactorLO.Content);
+        m_AdvertisingRewardFactor = float.Parse(rewardFactorLO.Content, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public void Init()

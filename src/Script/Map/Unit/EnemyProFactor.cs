@@ -51,7 +51,7 @@ namespace GameLogic
 
         private float GetValue(string key)
         {
-            return float.Parse(GameSettingLO.Get(key).Content);
+            return float.Parse(GameSettingLO.Get(key).Content, System.Globalization.CultureInfo.InvariantCulture);
         }
 
 

@@ -161,7 +161,7 @@ public class RiskerModel : Model<RiskerModel, RiskerModelEvent> {
     /// </summary>
     public void OnceRefreshImmigrant() {
         var cdConfig = Common.GameSettingLO.Get("Immigrant_ImmigrantRefreshTime");
-        m_ModelVo.OnceRefreshTime = Singleton<TimerHeap>.Instance.Timestamp + float.Parse(cdConfig.Content);
+        m_ModelVo.OnceRefreshTime = Singleton<TimerHeap>.Instance.Timestamp + float.Parse(cdConfig.Content, System.Globalization.CultureInfo.InvariantCulture);
 
         RefreshImmigrant();
 
@@ -473,16 +473,16 @@ public class RiskerModel : Model<RiskerModel, RiskerModelEvent> {
             m_BaseProTimePassStore = new Dictionary<ActorProType, float>();
 
             var ene = Common.GameSettingLO.Get("Risker_EnergyTimeFix");
-            m_BaseProTimePassStore.Add(ActorProType.Energy, float.Parse(ene.Content));
+            m_BaseProTimePassStore.Add(ActorProType.Energy, float.Parse(ene.Content, System.Globalization.CultureInfo.InvariantCulture));
 
             var hp = Common.GameSettingLO.Get("Risker_HealthTimeFix");
-            m_BaseProTimePassStore.Add(ActorProType.Health, float.Parse(hp.Content));
+            m_BaseProTimePassStore.Add(ActorProType.Health, float.Parse(hp.Content, System.Globalization.CultureInfo.InvariantCulture));
 
             var sat = Common.GameSettingLO.Get("Risker_SatiationTimeFix");
-            m_BaseProTimePassStore.Add(ActorProType.Satiation, float.Parse(sat.Content));
+            m_BaseProTimePassStore.Add(ActorProType.Satiation, float.Parse(sat.Content, System.Globalization.CultureInfo.InvariantCulture));
 
             var rec = Common.GameSettingLO.Get("Risker_RecreationTimeFix");
-            m_BaseProTimePassStore.Add(ActorProType.Recreation, float.Parse(rec.Content));
+            m_BaseProTimePassStore.Add(ActorProType.Recreation, float.Parse(rec.Content, System.Globalization.CultureInfo.InvariantCulture));
         }
     }
     #endregion

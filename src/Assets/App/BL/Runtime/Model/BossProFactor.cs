@@ -47,7 +47,7 @@ public class BossProFactor
 
     private float GetValue(string key)
     {
-        return float.Parse(GameSettingLO.Get(key).Content);
+        return float.Parse(GameSettingLO.Get(key).Content, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     // 基础值

@@ -34,7 +34,7 @@ public class BuildProFactor
     private float GetValue(string key)
     {
         GameSettingLO lo = GameSettingLO.Get(key);
-        return lo != null ? float.Parse(lo.Content) : 0f;
+        return lo != null ? float.Parse(lo.Content, System.Globalization.CultureInfo.InvariantCulture) : 0f;
     }
 
     public float GetBaseHp() { return m_BaseHp; }

@@ -74,18 +74,18 @@ public class UserModel : Model<UserModel, UserModelEventType>, ILateUpdate, IMon
         if (m_ModelVo.TaxRate < m_TaxRanges[0] || m_ModelVo.TaxRate > m_TaxRanges[m_TaxRanges.Count - 1])
         {
             Common.GameSettingLO taxRate = Common.GameSettingLO.Get("User_TaxRate");
-            m_ModelVo.TaxRate = float.Parse(taxRate.Content);
+            m_ModelVo.TaxRate = float.Parse(taxRate.Content, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         //重新登录奖励参数
         Common.GameSettingLO reLoginRewardMinTime = Common.GameSettingLO.Get("User_ReLoginRewardMinTime");
-        m_ReLoginRewardMinTime = float.Parse(reLoginRewardMinTime.Content); 
+        m_ReLoginRewardMinTime = float.Parse(reLoginRewardMinTime.Content, System.Globalization.CultureInfo.InvariantCulture); 
         Common.GameSettingLO reLoginRewardRate = Common.GameSettingLO.Get("User_ReLoginBaseRewardRate");
-        m_ReLoginBaseRewardRate = float.Parse(reLoginRewardRate.Content);
+        m_ReLoginBaseRewardRate = float.Parse(reLoginRewardRate.Content, System.Globalization.CultureInfo.InvariantCulture);
         Common.GameSettingLO reLoginPayRewardRate = Common.GameSettingLO.Get("User_ReLoginPayRewardRate");
-        m_ReLoginPayRewardRate = float.Parse(reLoginPayRewardRate.Content);
+        m_ReLoginPayRewardRate = float.Parse(reLoginPayRewardRate.Content, System.Globalization.CultureInfo.InvariantCulture);
         Common.GameSettingLO reLoginRewardMaxTimePay = Common.GameSettingLO.Get("User_ReLoginRewardMaxTimePay");
-        m_ReLoginRewardMaxTimePay = float.Parse(reLoginRewardMaxTimePay.Content);
+        m_ReLoginRewardMaxTimePay = float.Parse(reLoginRewardMaxTimePay.Content, System.Globalization.CultureInfo.InvariantCulture);
 
         //设置时间修正的偏移时间戳
         Singleton<TimerHeap>.Instance.ResetTime(m_ModelVo.Timestamp);
