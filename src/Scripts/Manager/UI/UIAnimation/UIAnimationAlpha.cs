@@ -161,7 +161,6 @@ public class UIAnimationAlpha : MonoBehaviour, IUIAnimation
         }
         for (int i = 0; i < m_SpriteList.Length; i++)
         {
-            var img = m_SpriteList[i];
             var tweener = DOTweenModuleSprite.DOFade(m_SpriteList[i], FromAlpha, CloseDuration);
             tweener.SetDelay(CloseDelay).SetEase(CloseEase).OnComplete(OnCompleteHandler).PlayForward();
             m_Tweeners.Add(tweener);
