@@ -34,6 +34,7 @@ public abstract class BaseRewardParser : IRewardParser, IPoolInstance
         get => Mathf.CeilToInt(m_Amount * FixFactor);  
         set => m_Amount = value;
     }
+    public virtual int Code => m_Code;
     public virtual string Name => Rewards.RewardNameLO.Get(m_Type.ToString()).Name;
 
     public string Desc(float factor = 1, bool isSimpleValue = true)

@@ -11,6 +11,7 @@ public interface IRewardParser
     bool IsOverlay { get; }
     int BaseAmount { get; set; }
     int Amount { get; set; }
+    int Code { get; }
     string Desc(float factor = 1, bool force = true);
     bool CheckEnoughCost(long id = -1, float factor = 1);
     bool WriteIn(long id, float factor = 1, bool isCrit = false);

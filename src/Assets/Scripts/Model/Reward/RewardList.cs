@@ -54,12 +54,12 @@ public class RewardList: IPoolInstance
 				}
 				else
 				{
-					AddReward(bp);
+					AddReward(bp.Type, bp.BaseAmount, bp.Code);
 				}
 			}
 			else
 			{
-				AddReward(bp);
+				AddReward(bp.Type, bp.BaseAmount, bp.Code);
 			}
 		}
 	}
