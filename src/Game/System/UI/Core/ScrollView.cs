@@ -78,6 +78,7 @@ public class ScrollView<T> where T : SubPanel, new()
         T panel = m_ElmList[index];
         m_ElmList.RemoveAt(index);
         panel.DisplayObject.SetActive(false);
+        panel.DisplayObject.transform.SetAsLastSibling();
         UIEventListener.Get(panel.ClickRespondObject, "Click_MapDown").onClick = null;
         m_ElmList.Add(panel);
         --m_Count;
@@ -251,12 +252,12 @@ public class ScrollView<T> where T : SubPanel, new()
     
     public void ScrollToLeft()
     {
-        HorizontalNormalizedPosition = 1f;
+        HorizontalNormalizedPosition = 0f;
     }
     
     public void ScrollToRight()
     { 
-        HorizontalNormalizedPosition = 0f;
+        HorizontalNormalizedPosition = 1f;
     }
     
     /// <summary>
