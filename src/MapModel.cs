@@ -600,7 +600,7 @@ public class MapModel : Model<MapModel, MapModelEventType>, IMap
 
     private int GetNextValidTile(List<Vector2Int> list, List<Vector2Int> dirs, Vector2Int now)
     {
-        dirs.Sort(RandomUtils.RandomSort);
+        RandomUtils.Shuffle(dirs);
         var total = dirs.Count;
         for (int j = 0; j < total; j++)
         {

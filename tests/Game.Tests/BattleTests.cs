@@ -49,15 +49,15 @@ public class BattleTests
         Assert.DoesNotContain("Exception", output);
     }
 
-    // as above, but the debug panel first unlocks eight parts (the next part is level 9) and speeds the game up five times: the lone resident falls, the battle is lost
+    // as above, but the debug panel first unlocks eight parts (the next part is level 9) and speeds the game up five times, and he goes to the locked part on the right (tile (20,14)): the lone resident falls, the battle is lost
     [Fact]
     public void ATeamWhollyDownLosesTheBattleAndTheExploreIsAbandoned()
     {
         var output = StartTests.RunStart(NewGame + "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
             string.Format(Build, 1, "760 608", StartTests.CameraUp) + string.Format(Build, 2, "960 560", "") + StartTests.DebugPanel +
             string.Concat(Enumerable.Repeat(StartTests.UnlockPart, 8)) + "click GameMain/UIRoot/DebugPanel/ScrollView/Content/ElmBtn(Clone)[5]\n" + StartTests.CloseDebugPanel +
-            "mouse down 1176 479\nmouse up 1176 479\nwait 1\nclick GameMain/UIRoot/ExplorePanel/ScrollView/Content/ActorInfo(Clone)\nwait 0.5\nclick GameMain/UIRoot/ExplorePanel/StartBtn\nwait 12\n" +
-            "mouse down 1176 479\nmouse up 1176 479\nwait 1\nscreen GameMain/UIRoot/ExplorePanel\nquit\n");
+            "mouse down 1499 839\nmouse up 1499 839\nwait 1\nclick GameMain/UIRoot/ExplorePanel/ScrollView/Content/ActorInfo(Clone)\nwait 0.5\nclick GameMain/UIRoot/ExplorePanel/StartBtn\nwait 12\n" +
+            "mouse down 1499 839\nmouse up 1499 839\nwait 1\nscreen GameMain/UIRoot/ExplorePanel\nquit\n");
         // the part is no longer being explored: it opens the explore panel again, with the progress the team made
         Assert.Matches("ExplorePanel/ProgressInfoValueText \"[1-9][0-9]?%\"", output);
         Assert.Matches("【\\S+】已经死亡。\\s+【\\S+】回收", output);

@@ -27,14 +27,14 @@ public class ResidentsTests
         SeeResident + string.Concat(System.Linq.Enumerable.Repeat("wait 4\nscreen GameMain/UIRoot/ActorPanel/BehaviorDesc\n", 125)) + "click GameMain/UIRoot/ActorPanel/CloseBtn\n" + SeeResident +
         "screen GameMain/UIRoot/ActorPanel\nquit\n"));
 
-    // one resident and no home, followed from the start: the cave's spawns come near before the night's raid, at 181 s he walks to one; on the second day his energy is low
+    // one resident and no home, followed from the start: the cave's spawns come near before the night's raid, at 120 s he walks to one; on the second day his energy is low
     static readonly Lazy<string> AloneTwoDays = new Lazy<string>(() => StartTests.RunStart(NewGame +
         "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
-        "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 1\nclick GameMain/UIRoot/ResidentPanel/SurvivalInfo/ScrollView/Content/ActorInfo(Clone)/SeeSign\nwait 181\n" +
-        "screen GameMain/UIRoot/ActorPanel/BehaviorDesc\nwait 242\nclick GameMain/UIRoot/ActorPanel/CloseBtn\nclick GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 0.5\n" +
+        "click GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 1\nclick GameMain/UIRoot/ResidentPanel/SurvivalInfo/ScrollView/Content/ActorInfo(Clone)/SeeSign\nwait 120\n" +
+        "screen GameMain/UIRoot/ActorPanel/BehaviorDesc\nwait 303\nclick GameMain/UIRoot/ActorPanel/CloseBtn\nclick GameMain/UIRoot/BottomMenuPanel/ResidentBtn\nwait 0.5\n" +
         "screen GameMain/UIRoot/ResidentPanel/SurvivalInfo\nquit\n"));
-    // the weak 王强 and 冯静, a Home each, and two more parts unlocked from the debug panel: 王强 falls in the first night's fight, 冯静 carries him home
-    const string Fall = "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)[2]/AcceptBtn\nwait 1\n" +
+    // the weak 郑敏 and 冯静, a Home each, and two more parts unlocked from the debug panel: 郑敏 falls in the first night's fight, 冯静 carries him home
+    const string Fall = "mouse down 960 540\nmouse up 960 540\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)[1]/AcceptBtn\nwait 1\n" +
         "click GameMain/UIRoot/ImmigrantPanel/ScrollView/Content/ActorItem(Clone)[0]/AcceptBtn\nwait 1\nclick GameMain/UIRoot/ImmigrantPanel/CloseBtn\n" +
         "click GameMain/UIRoot/BottomMenuPanel/BuildBtn\nwait 1\nclick GameMain/UIRoot/BuildPreviewPanel/ScrollView/Content/BuildItem(Clone)[1]\nwait 1\n" + StartTests.CameraUp +
         "mouse down 760 608\nmouse up 760 608\nwait 0.1\nmouse down 760 608\nmouse up 760 608\nwait 11\n" +
@@ -130,8 +130,8 @@ public class ResidentsTests
         var output = AloneTwoDays.Value;
         Assert.Contains("ActorPanel/BehaviorDesc \"保卫城镇\"", output);
         // the first blow between him and an enemy is his
-        Assert.StartsWith("【李明", Regex.Match(output, "【李明\\d+】攻击|攻击【李明\\d+】").Value);
-        Assert.Matches("【李明\\d+】攻击【哥布林\\d+】", output);
+        Assert.StartsWith("【陈杰", Regex.Match(output, "【陈杰\\d+】攻击|攻击【陈杰\\d+】").Value);
+        Assert.Matches("【陈杰\\d+】攻击【哥布林\\d+】", output);
     }
 
     [Fact]
@@ -175,7 +175,7 @@ public class ResidentsTests
         prefs["DDHGame_0"] = save.ToJsonString();
         File.WriteAllText(path, prefs.ToJsonString());
         var output = StartTests.RunStart(LoadAutoSave + "wait 5\n" +
-            "screen MapRoot/ActorTransform\n" + Home + "wait 15\n" + SeeResident + "screen GameMain/UIRoot/ActorPanel/BehaviorDesc\nscreen MapRoot/ActorTransform\nquit\n", dir);
+            "screen MapRoot/ActorTransform\n" + Home + "wait 7\n" + SeeResident + "screen GameMain/UIRoot/ActorPanel/BehaviorDesc\nscreen MapRoot/ActorTransform\nquit\n", dir);
         var places = Regex.Matches(output, @"ActorTransform/[^/\n]+ at \((\S+), (\S+),");
         Assert.Equal("7.5", places[0].Groups[1].Value);
         Assert.True(float.Parse(places[1].Groups[1].Value) < 2, output);
@@ -185,10 +185,10 @@ public class ResidentsTests
     [Fact]
     public void AFallenResidentCarriedHomeRecoversThere()
     {
-        // at 215 s he lies by the raid's road, with 冯静 beside him to carry him home (without rest there he would lie on); 20 s later he is up
+        // at 240 s he lies by the raid's road, with 冯静 beside him to carry him home (without rest there he would lie on); 30 s later he is up
         var output = StartTests.RunStart(NewGame + Fall + StartTests.DebugPanel + StartTests.UnlockPart + StartTests.UnlockPart + StartTests.CloseDebugPanel +
-            "wait 215\n" + SeeFirstResident + "wait 20\n" + SeeFirstResident + "quit\n");
-        Assert.Contains("【王强】已经死亡。", output);
+            "wait 240\n" + SeeFirstResident + "wait 30\n" + SeeFirstResident + "quit\n");
+        Assert.Contains("【郑敏】已经死亡。", output);
         var states = Regex.Matches(output, "ActorPanel/BehaviorDesc \"(.*)\"");
         Assert.Equal("倒下", states[0].Groups[1].Value);
         Assert.NotEqual("倒下", states[1].Groups[1].Value);

@@ -925,7 +925,7 @@ public class BuildProxy : MonoBehaviourEventListener<BuildUpdateType>, IComparab
             storeEnumerator.Dispose();
             if (resultList.Count > 0)
             {
-                resultList.Sort(RandomUtils.RandomSort);
+                RandomUtils.Shuffle(resultList);
                 return resultList[0];
             }
         }

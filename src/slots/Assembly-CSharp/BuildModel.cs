@@ -152,7 +152,7 @@ public class CaveModel : Model<CaveModel, CaveModelEventType>
         List<MapPartVo> lockedList = Model<MapModel, MapModelEventType>.Instance.GetMapParts(MapPartType.Locked);
         if (lockedList != null)
         {
-            lockedList.Sort(RandomUtils.RandomSort);
+            RandomUtils.Shuffle(lockedList);
             List<Vector2Int> lockedPosList = new List<Vector2Int>();
             for (int i = 0; i < lockedList.Count; i++)
             {

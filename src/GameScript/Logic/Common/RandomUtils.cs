@@ -73,13 +73,15 @@ public static class RandomUtils
         return -1;
     }
 
-    /// 用于List.Sort的乱序比较
-    public static int RandomSort<T>(T a, T b)
+    /// 乱序：每种排列等可能
+    public static void Shuffle<T>(IList<T> list)
     {
-        if (EqualityComparer<T>.Default.Equals(a, b))
+        for (int i = list.Count - 1; i > 0; i--)
         {
-            return 0;
+            int j = m_Random.Next(0, i + 1);
+            T temp = list[i];
+            list[i] = list[j];
+            list[j] = temp;
         }
-        return m_Random.Next(0, 2) == 0 ? -1 : 1;
     }
 }

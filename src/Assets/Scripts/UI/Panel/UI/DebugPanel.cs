@@ -103,7 +103,7 @@ public class DebugPanel : Panel
         }
         if (parts.Count > 0)
         {
-            parts.Sort(RandomUtils.RandomSort);
+            RandomUtils.Shuffle(parts);
             var targetPart = parts[0];
             Model<MapModel, MapModelEventType>.Instance.RefreshPart(targetPart, MapPartType.Enabled);
             Model<MapModel, MapModelEventType>.Instance.DispatchEvent(MapModelEventType.MapPartChange,null);
