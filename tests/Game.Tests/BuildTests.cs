@@ -54,7 +54,7 @@ public class BuildTests
     {
         // tap the ghost on (13,13) to start, drag it to (16,15) on the default road: 5 new tiles of the L path cost 10 each
         var output = StartTests.RunStart(NewGame + Item + "[3]\nwait 1\n" + StartTests.CameraUp + Tap(960, 514) + Drag(960, 514, 1024, 665) + Tap(1024, 665) +
-            "key Mouse1\nclick GameMain/UIRoot/DateMenuPanel/SpeedChangeBtn\nwait 120\nclick GameMain/UIRoot/BottomMenuPanel/TownBtn\nwait 1\nclick GameMain/UIRoot/TownInfoPanel/ToggleBtns/ToggleItem(Clone)[1]\nwait 1\n" +
+            "key Mouse1\n" + StartTests.DayTwo + "click GameMain/UIRoot/BottomMenuPanel/TownBtn\nwait 1\nclick GameMain/UIRoot/TownInfoPanel/ToggleBtns/ToggleItem(Clone)[1]\nwait 1\n" +
             "screen GameMain/UIRoot/TownInfoPanel/DayReportInfo/BuildValueText\nquit\n");
         Assert.Contains("BuildValueText \"-50\"", output);
     }
@@ -154,7 +154,7 @@ public class BuildTests
     public void EachDayTheBuildingsUpkeepIsTaken()
     {
         // the Recruit building (level 1) costs 5 a day: yesterday's report shows it
-        var output = StartTests.RunStart(NewGame + "key Mouse1\nclick GameMain/UIRoot/DateMenuPanel/SpeedChangeBtn\nwait 120\nclick GameMain/UIRoot/BottomMenuPanel/TownBtn\nwait 1\n" +
+        var output = StartTests.RunStart(NewGame + "key Mouse1\n" + StartTests.DayTwo + "click GameMain/UIRoot/BottomMenuPanel/TownBtn\nwait 1\n" +
             "click GameMain/UIRoot/TownInfoPanel/ToggleBtns/ToggleItem(Clone)[1]\nwait 1\nscreen GameMain/UIRoot/TownInfoPanel/DayReportInfo\nquit\n");
         Assert.Contains("MaintainValueText \"-5\"", output);
     }

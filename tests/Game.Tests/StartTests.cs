@@ -14,6 +14,8 @@ public class StartTests
     public const string CloseDebugPanel = "click GameMain/UIRoot/DebugPanel/CloseBtn\nwait 0.5\nclick GameMain/UIRoot/SettingPanel/CloseBtn\nwait 0.5\n";
     // a new game's first ghost puts the camera at (-1, 7.3), beside the Recruit building; this drag takes it to (0, 7.8), where the tiles below lie
     public const string CameraUp = "mouse down 1200 300\nwait 0.1\nmouse move 1065 233\nwait 0.1\nmouse up 1065 233\nwait 0.1\n";
+    // the game at double speed for 120 s reaches day 2 before the first raids can end an undefended game
+    public const string DayTwo = "click GameMain/UIRoot/DateMenuPanel/SpeedChangeBtn\nwait 120\n";
 
     // runs the start program with typed commands on fresh PlayerPrefs, as a player would, and returns what it printed
     public static string RunStart(string commands, string dataPath = null)

@@ -81,7 +81,7 @@ public class SystemTests
     public void TownInfoPanelShowsTheTownPageAndTheReportOfThePassedDay()
     {
         var toggles = Root + "TownInfoPanel/ToggleBtns/ToggleItem(Clone)";
-        var output = StartTests.RunStart(NewGame + "click " + Root + "DateMenuPanel/SpeedChangeBtn\nwait 120\nclick " + Root + "BottomMenuPanel/TownBtn\nwait 1\nscreen " + Root + "TownInfoPanel\n"
+        var output = StartTests.RunStart(NewGame + StartTests.DayTwo + "click " + Root + "BottomMenuPanel/TownBtn\nwait 1\nscreen " + Root + "TownInfoPanel\n"
             + "click " + toggles + "[1]\nwait 0.5\nscreen " + Root + "TownInfoPanel\nclick " + toggles + "[2]\nwait 0.5\nscreen " + Root + "TownInfoPanel\nquit\n");
         Assert.Contains("TownInfo/TownNameText \"新城镇\"", output);
         Assert.Contains("ToggleItemText \"日报\"", output);

@@ -59,7 +59,7 @@ public class TownTests
     public void TheDailySupplyPaysOnceADayAndThriceByVideo()
     {
         const string gold = "press GameMain/UIRoot/BottomMenuPanel/GoldValueText\nwait 0.2\nscreen GameMain/UIRoot/TooltipPanel/Text\nrelease GameMain/UIRoot/BottomMenuPanel/GoldValueText\n";
-        var output = StartTests.RunStart(NewGame + "screen GameMain/UIRoot/PushRewardPanel\nclick GameMain/UIRoot/DateMenuPanel/SpeedChangeBtn\nwait 120\n" +
+        var output = StartTests.RunStart(NewGame + "screen GameMain/UIRoot/PushRewardPanel\n" + StartTests.DayTwo +
             "click GameMain/UIRoot/PushRewardPanel/MultiScrollView/Content/MultiPush(Clone)/PushItem\nwait 0.5\nscreen GameMain/UIRoot/DailySupplyPanel\n" + gold +
             "click GameMain/UIRoot/DailySupplyPanel/VideoBtn\nwait 0.5\n" + gold + "screen GameMain/UIRoot/PushRewardPanel\nquit\n");
         Assert.Contains("DailySupplyPanel/NormalGoldText \"50\"", output);
